@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public enum bl_Guidance {
+	Up,
+	Down,
+	Left,
+	Right,
+	LeftUp,
+	RightUp,
+	LeftDown,
+	RightDown,
+}
