@@ -54,7 +54,7 @@ public class SpawnPlayer : Photon.MonoBehaviour {
 			for (int i = 0; i < whatToDo; i++)
 				createOneIa ();
 		else if (whatToDo < 0)
-			for (int i = nbrIa; i < 0; i++)
+			for (int i = whatToDo; i < 0; i++)
 				destroyOneIa ();
 	}
 
@@ -117,7 +117,7 @@ public class SpawnPlayer : Photon.MonoBehaviour {
 	[PunRPC]
 	public void	reactiveIa(string iaName, Vector2 position, bool rpcSend = false)
 	{
-		GameObject ia = GameObject.Find (iaName);
+		GameObject ia = GameObject.Find ("spawnPlayer").transform.Find (iaName).gameObject;
 		if (rpcSend == false) {
 			base.photonView.RPC ("reactiveIa", PhotonTargets.All, iaName, position, true);
 			return;

@@ -184,6 +184,7 @@ public class Stats : MonoBehaviour {
 			result => {
 				statsBundleValue = new int[result.Statistics.Count];
 				statsBundleKey = new string[result.Statistics.Count];
+				iii = 0;
 				int i = 0;
 				foreach (StatisticValue source in result.Statistics) {
 					if (iii < result.Statistics.Count)
@@ -194,7 +195,7 @@ public class Stats : MonoBehaviour {
 					    || source.StatisticName == "nbrDeath"
 					    || source.StatisticName == "nbrDamageSet")
 					    && iii < result.Statistics.Count)
-						statsBundleValue [iii] = source.Value;
+						statsBundleValue [iii - 1] = source.Value;
 					else
 						statsBundleValue [i] = source.Value;
 					i++;

@@ -1,0 +1,38 @@
+// Stand-in for the SA.Analytics.Google asset (Manager, Client): plain, nothing is sent; the hits are remembered.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace SA.Analytics.Google {
+	public static class Manager {
+		static readonly Client client = new Client ();
+
+		// True once StartTracking has been called.
+		public static bool IsTracking;
+
+		static Manager () {
+			UnityHost.OnReset += Reset;
+		}
+
+		public static Client Client {
+			get { return client; }
+		}
+
+		public static void StartTracking () {
+			IsTracking = true;
+		}
+
+		static void Reset () {
+			IsTracking = false;
+			client.hits.Clear ();
+		}
+	}
+
+	public class Client {
+		// The screen names sent, oldest first.
+		public List<string> hits = new List<string> ();
+
+		public void SendScreenHit (string screenName) {
+			hits.Add (screenName);
+		}
+	}
+}
