@@ -14,12 +14,18 @@ public static class Program {
 	const float MatchSeconds = 20f;
 	const string Pseudo = "cowboy";
 
+	// What the person sees goes to the console; the game's own Debug.Log lines (Unity's log, not the
+	// screen) are dropped. Errors and exceptions still reach stderr.
+	static System.IO.TextWriter screen;
+
 	static float clock;
 	static string scene = "";
 	static int menuLoads;
 
 	public static int Main (string[] args) {
 		bool battle = args.Length == 1 && args[0] == "battle";
+		screen = Console.Out;
+		Console.SetOut (System.IO.TextWriter.Null);
 		Layouts.RegisterAll ();
 		SceneManager.sceneLoaded += (s, mode) => {
 			scene = s.name;
@@ -50,9 +56,9 @@ public static class Program {
 		Action showLoading = () => {
 			if (info.loadingEnsemble == null || !info.loadingEnsemble.gameObject.activeInHierarchy)
 				return;
-			int p;
 			// Each step of 25 % once (the bar's first frame reads 100 %: skipped).
-			if (int.TryParse (info.pourcentage.text.TrimEnd ('%'), out p) && p / 25 != loadingShown / 25 && (p < 100 || loadingShown >= 75)) {
+			int p = Percent (info.pourcentage);
+			if (p >= 0 && p < 99 && p / 25 != loadingShown / 25) {
 				loadingShown = p;
 				Say ("Loading: " + info.loading.text + " " + p + "%");
 			}
@@ -68,7 +74,9 @@ public static class Program {
 			Say ("Pseudo: " + info.pseudo);
 			loadingShown = -25;
 		}
-		Wait ("the lobby", () => InLobby (network), 15, showLoading);
+		// The bar's last step reads 99 %.
+		Wait ("the lobby and the end of the loading bar", () => InLobby (network) && Percent (info.pourcentage) >= 99, 15, showLoading);
+		Say ("Loading: " + info.loading.text + " " + info.pourcentage.text + ", done");
 		ShowMenu ();
 
 		// Play
@@ -245,6 +253,12 @@ public static class Program {
 		Say ("Lobby: connected, the Play button is ready");
 	}
 
+	// A "57%" text as 57 (-1 when it is no percentage).
+	static int Percent (Text text) {
+		int p;
+		return int.TryParse (text.text.TrimEnd ('%'), out p) ? p : -1;
+	}
+
 	static string TextOf (Transform parent, string child) {
 		return parent.Find (child).GetComponent<Text> ().text;
 	}
@@ -276,6 +290,6 @@ public static class Program {
 	}
 
 	static void Say (string line) {
-		Console.WriteLine ("[" + clock.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft (6) + " s] " + line);
+		screen.WriteLine ("[" + clock.ToString ("0.00", System.Globalization.CultureInfo.InvariantCulture).PadLeft (6) + " s] " + line);
 	}
 }

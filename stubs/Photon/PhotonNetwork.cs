@@ -229,7 +229,11 @@ public static class PhotonNetwork
 			Exit();
 			state = ClientState.Connected;
 			Broadcast("OnLeftRoom");
-			ToMaster();
+			// From the game server back to the master server takes a few round trips.
+			float due = Time.time + 0.5f;
+			Action back = null;
+			back = () => { if (Time.time < due) Answer(back); else ToMaster(); };
+			Answer(back);
 		});
 		return true;
 	}

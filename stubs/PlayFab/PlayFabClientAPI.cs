@@ -81,8 +81,6 @@ namespace PlayFab
 			titleId = null;
 			failNextLogin = false;
 			realMoneyPaymentAccepted = false;
-			answers.Clear();
-			answering = false;
 		}
 
 		// ---- sign-in
@@ -347,35 +345,20 @@ namespace PlayFab
 			return false;
 		}
 
-		// Answers at once, in the order asked: a call made inside a callback is answered after that
-		// callback returns, as a server's replies arrive one after the other.
-		static Queue<Action> answers = new Queue<Action>();
-		static bool answering;
-
+		// Answers at once, on the next frame, in the order asked, as a server's replies arrive.
 		static void answer<T>(Action<T> callback, T result)
 		{
-			answers.Enqueue(() => callback?.Invoke(result));
-			if (answering)
-				return;
-			answering = true;
-			try
+			UnityEngine.UnityHost.Post(() =>
 			{
-				while (answers.Count > 0)
+				try
 				{
-					try
-					{
-						answers.Dequeue()();
-					}
-					catch (Exception e)
-					{
-						UnityEngine.Debug.LogException(e);
-					}
+					callback?.Invoke(result);
 				}
-			}
-			finally
-			{
-				answering = false;
-			}
+				catch (Exception e)
+				{
+					UnityEngine.Debug.LogException(e);
+				}
+			});
 		}
 
 		static void Fail(Action<PlayFabError> errorCallback, string message, string details)

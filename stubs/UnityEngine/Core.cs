@@ -1100,9 +1100,19 @@ namespace UnityEngine
 				List<Action> now = posted;
 				posted = new List<Action>();
 				foreach (Action a in now)
-					a();
+				{
+					try
+					{
+						a();
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
 				startPending();
 				Physics2D.Simulate();
+				Physics2D.MouseDown();
 				broadcast("Update", true);
 				runInvokes();
 				runCoroutines();
@@ -1413,7 +1423,17 @@ namespace UnityEngine.SceneManagement
 		{
 			active = new Scene { name = name };
 			if (sceneLoaded != null)
-				sceneLoaded(active, LoadSceneMode.Single);
+				foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded.GetInvocationList())
+				{
+					try
+					{
+						handler(active, LoadSceneMode.Single);
+					}
+					catch (Exception e)
+					{
+						Debug.LogException(e);
+					}
+				}
 		}
 
 		internal static void reset()

@@ -235,6 +235,17 @@ namespace UnityEngine
 			return list;
 		}
 
+		/// <summary>Called by the core after Simulate: on the frame the left button goes down, OnMouseDown to the scripts of the collider under the mouse.</summary>
+		internal static void MouseDown()
+		{
+			Camera cam = Camera.main;
+			if (!Input.GetMouseButtonDown(0) || cam == null)
+				return;
+			RaycastHit2D hit = GetRayIntersection(cam.ScreenPointToRay(Input.mousePosition));
+			if (hit.collider != null)
+				hit.collider.gameObject.SendToScripts("OnMouseDown");
+		}
+
 		/// <summary>
 		/// Called by the core once per frame before Update: every pair of overlapping colliders (not on
 		/// the same object, neither an ancestor of the other) gets OnTriggerEnter2D then OnTriggerStay2D
