@@ -15,6 +15,9 @@ public static class Layouts {
 
 	// Registers the Resources prefabs and the scenes "menu", "ffa" and "last man standing".
 	public static void RegisterAll () {
+		// The project's 2D physics setting: a ray doesn't hit the collider it starts in, so
+		// BombItem and Ia see past their own colliders.
+		Physics2D.queriesStartInColliders = false;
 		UnityHost.RegisterPrefab ("player", Player);
 		UnityHost.RegisterPrefab ("eat", Bottle);
 		UnityHost.RegisterPrefab ("droppableItem", DroppableItem);
@@ -25,6 +28,7 @@ public static class Layouts {
 		UnityHost.RegisterPrefab ("healEffect", () => Effect ("healEffect", true));
 		UnityHost.RegisterPrefab ("hitEffect", () => Effect ("hitEffect", false));
 		UnityHost.RegisterPrefab ("shopItem", ShopItem);
+		UnityHost.RegisterPrefab ("bullet", () => Picture ("bullet", null).gameObject);
 		UnityHost.RegisterScene ("menu", Menu);
 		UnityHost.RegisterScene ("ffa", () => Match (1));
 		UnityHost.RegisterScene ("last man standing", () => Match (0));
@@ -243,6 +247,8 @@ public static class Layouts {
 	static void MenuNetwork (GameObject controlPanel, Transform loadingPage, Text loading) {
 		GameObject lobby = Obj ("panelBattleLobby", null, false);
 		lobby.AddComponent<GUIAnimFREE> ();
+		lobby.AddComponent<BoxCollider2D> ().size = new Vector2 (20, 20);
+		lobby.AddComponent<BulletEffectOnPanel> ().bulletPrefab = Prefab ("bullet");
 		Transform slots = Obj ("panelPlayer", lobby.transform).transform;
 		for (int i = 0; i < 5; i++) {
 			Transform slot = Obj ("slot" + (i + 1), slots).transform;

@@ -201,7 +201,7 @@ public class PlayerAction : Photon.MonoBehaviour {
 		{
 			if(!isIa)
 				_s.gameover=true;
-			_s.photonView.RPC("majPlayer", PhotonTargets.AllViaServer, _s.nbrPlayer-1, false, false);
+			_s.photonView.RPC("majPlayer", PhotonTargets.All, _s.nbrPlayer-1, false, false);
 		}
 		else if(isIa)
 		{

@@ -139,11 +139,11 @@ public class PlayerInfo : MonoBehaviour
         while (t < cc)
         {
             yield return new WaitForSeconds(0.01f);
+            t = Time.time;
+            tt = cc - t;
             float percent = 1f - (tt / 2.5f);
             loadingBack.fillAmount = percent;
             pourcentage.text = (int)(percent * 100) + "%";
-            t = Time.time;
-            tt = cc - t;
         }
     }
 

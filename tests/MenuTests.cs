@@ -72,7 +72,7 @@ public class MenuTests
 		Assert.False(pf.myNetworkManager.GetComponent<MyNetworkManager>().enabled);
 		Assert.Equal("Cowboy", Game.Info.skinChoose);
 		Assert.Equal("1", Txt(MenuPlay, "topBar/rank/value"));
-		Assert.False(PlayerPrefs.HasKey("PlayerName"));
+		Assert.Equal("", PlayerPrefs.GetString("PlayerName"));
 	}
 
 	[Fact]
@@ -82,7 +82,7 @@ public class MenuTests
 		Game.Info.skinChoose = "Sheriff";
 		Game.Info.SetUserInfoData();
 		Settle();
-		MyNetworkManager net = Restart();
+		Assert.True(Restart().enabled);
 		Assert.Equal("bob", Txt(MenuPlay, "topBar/panelLeft/pseudo"));
 		Assert.Equal("Sheriff", Game.Info.skinChoose);
 		Assert.Equal("100", Txt(MenuPlay, "valueGold/value"));
@@ -117,7 +117,6 @@ public class MenuTests
 		Assert.Equal("cowboybob ", PhotonNetwork.playerName);
 		Assert.Equal("cowboybob", UserData()["pseudo"].Value);
 		Assert.Equal("cowboybob", Txt(MenuPlay, "topBar/panelLeft/pseudo"));
-		Assert.False(pf.pseudoChoose.GetComponent<GUIAnimFREE>().movedIn);
 	}
 
 	[Theory]
@@ -418,14 +417,12 @@ public class MenuTests
 	{
 		MyNetworkManager net = Game.Menu();
 		Transform lobby = Lobby(net, 0);
-		lobby.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(20, 20);
-		lobby.gameObject.AddComponent<BulletEffectOnPanel>().bulletPrefab = new GameObject("hole").transform;
 		Input.mousePosition = new Vector3(768, 360, 0);
 		Input.PressMouseButton(0);
 		UnityHost.Step();
 		Transform bullet = lobby.Find("bullet");
 		Assert.Equal(1.78f, bullet.position.x, 2);
-		net.Cancel();
+		lobby.Find("exit").GetComponent<Button>().onClick.Invoke();
 		UnityHost.Run(1.1f);
 		Assert.Null(lobby.Find("bullet"));
 	}

@@ -99,10 +99,12 @@ namespace UnityEngine
 	{
 		// Overlapping pairs found on the previous frame.
 		static HashSet<Pair> touching = new HashSet<Pair>(new PairComparer());
+		// Unity's default: a ray also hits the collider it starts in (at distance 0).
+		public static bool queriesStartInColliders = true;
 
 		static Physics2D()
 		{
-			UnityHost.OnReset += () => touching.Clear();
+			UnityHost.OnReset += () => { touching.Clear(); queriesStartInColliders = true; };
 		}
 
 		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle)
@@ -197,7 +199,7 @@ namespace UnityEngine
 			foreach (Collider2D c in ActiveColliders())
 			{
 				float t;
-				if (c.WorldShape().Ray(origin.x, origin.y, dx, dy, distance, out t))
+				if (c.WorldShape().Ray(origin.x, origin.y, dx, dy, distance, out t) && (t > 0f || queriesStartInColliders))
 					hits.Add(new RaycastHit2D(c, new Vector2(origin.x + dx * t, origin.y + dy * t), t));
 			}
 			// Stable: equal distances keep the colliders' order.
