@@ -56,9 +56,9 @@ public static class Program {
 		Action showLoading = () => {
 			if (info.loadingEnsemble == null || !info.loadingEnsemble.gameObject.activeInHierarchy)
 				return;
-			// Each step of 25 % once (the bar's first frame reads 100 %: skipped).
+			// Each step of 25 % once.
 			int p = Percent (info.pourcentage);
-			if (p >= 0 && p < 99 && p / 25 != loadingShown / 25) {
+			if (p >= 0 && p < 100 && p / 25 != loadingShown / 25) {
 				loadingShown = p;
 				Say ("Loading: " + info.loading.text + " " + p + "%");
 			}
@@ -74,8 +74,7 @@ public static class Program {
 			Say ("Pseudo: " + info.pseudo);
 			loadingShown = -25;
 		}
-		// The bar's last step reads 99 %.
-		Wait ("the lobby and the end of the loading bar", () => InLobby (network) && Percent (info.pourcentage) >= 99, 15, showLoading);
+		Wait ("the lobby and the end of the loading bar", () => InLobby (network) && Percent (info.pourcentage) >= 100, 15, showLoading);
 		Say ("Loading: " + info.loading.text + " " + info.pourcentage.text + ", done");
 		ShowMenu ();
 

@@ -237,7 +237,7 @@ public class MatchEndTests
 	public void EffectsRemoveThemselves(string effect, float life)
 	{
 		Game.New();
-		GameObject fx = (GameObject)Object.Instantiate(Resources.Load(effect));
+		GameObject fx = (GameObject)Object.Instantiate(Resources.Load(effect), Vector3.zero, Quaternion.identity);
 		UnityHost.Run(life - 0.1f);
 		Assert.True(fx);
 		UnityHost.Run(0.2f);

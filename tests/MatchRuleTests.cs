@@ -167,6 +167,21 @@ public class MatchRuleTests
 	}
 
 	[Fact]
+	public void BombHuntsAVisiblePlayerOnly()
+	{
+		ScriptShare s = Play.Start(1);
+		PlayerAction me = s.Me();
+		Play.Only();
+		BombItem bomb = PhotonNetwork.Instantiate("bomb", me.transform.position + new Vector3(4, 0, 0), Quaternion.identity, 0).GetComponent<BombItem>();
+		System.Reflection.FieldInfo target = typeof(BombItem).GetField("targetBomb", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		UnityHost.Run(1.05f);
+		Assert.Equal((Vector2)me.transform.position, (Vector2)target.GetValue(bomb));
+		GameObject.Find("wall1").transform.position = me.transform.position + new Vector3(2, 0, 0);
+		UnityHost.Run(1f);
+		Assert.NotEqual((Vector2)me.transform.position, (Vector2)target.GetValue(bomb));
+	}
+
+	[Fact]
 	public void FlamesBurnARivalInFront()
 	{
 		ScriptShare s = Play.Start(1);

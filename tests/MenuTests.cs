@@ -170,6 +170,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void ConnectJoinsAnOpenRoomOfItsType()
+	{
+		MyNetworkManager net = Game.Menu();
+		PhotonServer.AddRoom("battle", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 0 } }, 5, 1);
+		PhotonServer.AddRoom("arena", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 1 } }, 20, 3);
+		net.Connect(1);
+		Game.Until(() => PhotonNetwork.room != null);
+		Assert.Equal("arena", PhotonNetwork.room.name);
+		Assert.Equal(4, PhotonNetwork.room.playerCount);
+	}
+
+	[Fact]
 	public void BattleLobbyCountdownRestartsAtEachJoin()
 	{
 		MyNetworkManager net = Game.Menu("bob");

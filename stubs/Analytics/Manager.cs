@@ -6,9 +6,6 @@ namespace SA.Analytics.Google {
 	public static class Manager {
 		static readonly Client client = new Client ();
 
-		// True once StartTracking has been called.
-		public static bool IsTracking;
-
 		static Manager () {
 			UnityHost.OnReset += Reset;
 		}
@@ -18,11 +15,9 @@ namespace SA.Analytics.Google {
 		}
 
 		public static void StartTracking () {
-			IsTracking = true;
 		}
 
 		static void Reset () {
-			IsTracking = false;
 			client.hits.Clear ();
 		}
 	}

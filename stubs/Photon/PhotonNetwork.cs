@@ -127,7 +127,7 @@ public static class PhotonNetwork
 		foreach (ServerRoom r in rooms)
 		{
 			if (r.visible)
-				list.Add(new RoomInfo(Snapshot(r), true));
+				list.Add(new RoomInfo(Snapshot(r)));
 		}
 		return list.ToArray();
 	}

@@ -32,18 +32,6 @@ internal class ServerRoom
 		}
 	}
 
-	public Hashtable LobbyProperties()
-	{
-		Hashtable shown = new Hashtable();
-		foreach (object key in lobbyKeys)
-		{
-			object value;
-			if (properties.TryGetValue(key, out value))
-				shown[key] = value;
-		}
-		return shown;
-	}
-
 	// JoinRandomRoom's filter: open, visible, not full, the expected size, and only the
 	// properties shown in the lobby can match.
 	public bool Matches(Hashtable expected, byte expectedMaxPlayers)

@@ -48,16 +48,14 @@ public class PhotonPlayer
 	public int ID { get; internal set; }
 }
 
-// A room as the lobby lists it: its custom properties are those shown in the lobby.
+// A room as the lobby lists it.
 public class RoomInfo
 {
 	internal readonly ServerRoom server;
-	readonly bool lobbyView;
 
-	internal RoomInfo(ServerRoom server, bool lobbyView)
+	internal RoomInfo(ServerRoom server)
 	{
 		this.server = server;
-		this.lobbyView = lobbyView;
 	}
 
 	public string name { get { return server.name; } }
@@ -65,13 +63,12 @@ public class RoomInfo
 	public int maxPlayers { get { return server.maxPlayers; } }
 	public bool open { get { return server.open; } }
 	public bool visible { get { return server.visible; } }
-	public Hashtable customProperties { get { return lobbyView ? server.LobbyProperties() : server.properties; } }
 }
 
 // The room the local client is in (PhotonNetwork.room): live, and open and visible are set on the server.
 public class Room : RoomInfo
 {
-	internal Room(ServerRoom server) : base(server, false)
+	internal Room(ServerRoom server) : base(server)
 	{
 	}
 

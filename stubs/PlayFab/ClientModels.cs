@@ -9,7 +9,6 @@ namespace PlayFab.ClientModels
 	{
 		public string CustomId;
 		public bool? CreateAccount;
-		public string TitleId;
 	}
 
 	public class LoginResult

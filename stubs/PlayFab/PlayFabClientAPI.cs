@@ -19,23 +19,12 @@ namespace PlayFab
 		}
 	}
 
-	public static class PlayFabSettings
-	{
-		// Kept for the caller to set; this server does not check it.
-		public static string TitleId
-		{
-			get { return PlayFabClientAPI.titleId; }
-			set { PlayFabClientAPI.titleId = value; }
-		}
-	}
-
 	public static class PlayFabClientAPI
 	{
 		// Host switches (example/ and tests only; the game never sets them). Both go back to false on UnityHost.OnReset.
 		public static bool failNextLogin;             // the next login answers an error (server unreachable), then it clears itself
 		public static bool realMoneyPaymentAccepted;  // billing answers paid for purchases not priced in "DR"
 
-		internal static string titleId;
 
 		const string Gold = "DR";
 
@@ -78,7 +67,6 @@ namespace PlayFab
 			accounts.Clear();
 			signedIn = null;
 			stamp = 0;
-			titleId = null;
 			failNextLogin = false;
 			realMoneyPaymentAccepted = false;
 		}

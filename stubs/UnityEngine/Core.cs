@@ -55,34 +55,14 @@ namespace UnityEngine
 			return name + " (" + GetType().Name + ")";
 		}
 
-		public static Object Instantiate(Object original)
-		{
-			return clone(original, null, null, null);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return clone(original, position, rotation, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return clone(original, null, null, parent);
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)clone(original, null, null, null);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)clone(original, position, rotation, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)clone(original, null, null, parent);
 		}
 
 		internal static GameObject InstantiateWith(GameObject original, Vector3 position, Quaternion rotation, Action<GameObject> beforeAwake)
@@ -144,11 +124,6 @@ namespace UnityEngine
 		{
 			return UnityHost.FindAll<T>().FirstOrDefault();
 		}
-
-		public static T[] FindObjectsOfType<T>() where T : Component
-		{
-			return UnityHost.FindAll<T>().ToArray();
-		}
 	}
 
 	public sealed class GameObject : Object
@@ -161,10 +136,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -174,12 +145,6 @@ namespace UnityEngine
 			components.Add(_transform);
 			if (!isAsset)
 				Runtime.register(this);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components)
-				AddComponent(t);
 		}
 
 		public Transform transform { get { return _transform; } }
@@ -274,11 +239,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public bool CompareTag(string t)
-		{
-			return tag == t;
-		}
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in Runtime.objects)
@@ -332,10 +292,6 @@ namespace UnityEngine
 			return _gameObject.GetComponentInChildren<T>();
 		}
 
-		public bool CompareTag(string t)
-		{
-			return tag == t;
-		}
 	}
 
 	public class Behaviour : Component
@@ -356,8 +312,6 @@ namespace UnityEngine
 					Messages.Send(this, value ? "OnEnable" : "OnDisable");
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class Coroutine : YieldInstruction
@@ -409,11 +363,6 @@ namespace UnityEngine
 			Runtime.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
 		}
 
-		public bool IsInvoking(string methodName)
-		{
-			return Runtime.invokes.Any(i => i.owner == (object)this && i.method == methodName);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (!gameObject.activeInHierarchy)
@@ -436,19 +385,6 @@ namespace UnityEngine
 		{
 			MethodInfo m = Messages.find(GetType(), methodName, value == null ? 0 : 1);
 			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? new object[0] : new object[] { value }));
-		}
-
-		public void StopCoroutine(Coroutine co)
-		{
-			if (co != null)
-				co.done = true;
-		}
-
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine co in Runtime.coroutines)
-				if (co.owner == (object)this)
-					co.done = true;
 		}
 	}
 
@@ -484,7 +420,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
 		public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
 		public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-		public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 lossyScale
 		{
@@ -505,7 +440,6 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
@@ -518,11 +452,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
-		}
-
-		public void SetParent(Transform p)
-		{
-			SetParent(p, true);
 		}
 
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -622,11 +551,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute
 	{
 	}
 
@@ -1093,7 +1017,6 @@ namespace UnityEngine
 			try
 			{
 				Time.deltaTime = dt * Time.timeScale;
-				Time.unscaledDeltaTime = dt;
 				Time.time += Time.deltaTime;
 				Time.frameCount++;
 				Input.beginFrame();
@@ -1237,17 +1160,11 @@ namespace UnityEngine
 			GameObject go;
 			return Runtime.prefabs.TryGetValue(path, out go) ? go : null;
 		}
-
-		public static T Load<T>(string path) where T : Object
-		{
-			return Load(path) as T;
-		}
 	}
 
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; } = 0.02f;
-		public static float unscaledDeltaTime { get; internal set; } = 0.02f;
 		public static float time { get; internal set; }
 		public static float timeScale { get; set; } = 1;
 		public static int frameCount { get; internal set; }
@@ -1265,7 +1182,6 @@ namespace UnityEngine
 	{
 		public static int targetFrameRate = -1;
 		public static NetworkReachability internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool isPlaying { get { return true; } }
 
 		public static void Quit()
 		{
@@ -1296,9 +1212,7 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue = 0f) { object v; return values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key, string defaultValue = "") { object v; return values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 	}
 
 	public static class Debug
@@ -1342,7 +1256,6 @@ namespace UnityEngine
 	{
 		static HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static HashSet<KeyCode> nextDown = new HashSet<KeyCode>();
-		static HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static Dictionary<string, float> axes = new Dictionary<string, float>();
 		public static Vector3 mousePosition;
 
@@ -1353,10 +1266,9 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(code(name)); }
-		public static bool GetKey(KeyCode key) { return down.Contains(key) || held.Contains(key); }
+		public static bool GetKey(KeyCode key) { return down.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(code(name)); }
 		public static bool GetMouseButtonDown(int button) { return down.Contains(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 
 		public static float GetAxis(string axisName)
 		{
@@ -1366,7 +1278,6 @@ namespace UnityEngine
 
 		// Host side: what the person at the screen does.
 		public static void PressKey(KeyCode key) { nextDown.Add(key); }
-		public static void HoldKey(KeyCode key, bool hold) { if (hold) held.Add(key); else held.Remove(key); }
 		public static void PressMouseButton(int button) { nextDown.Add(KeyCode.Mouse0 + button); }
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
@@ -1380,7 +1291,6 @@ namespace UnityEngine
 		{
 			down.Clear();
 			nextDown.Clear();
-			held.Clear();
 			axes.Clear();
 			mousePosition = Vector3.zero;
 		}

@@ -410,14 +410,6 @@ namespace UnityEngine
 		}
 
 		// Equal up to the rounding of floats of that size.
-		public static bool Approximately(float a, float b)
-		{
-			return System.Math.Abs(b - a) < System.Math.Max(1e-6f * System.Math.Max(System.Math.Abs(a), System.Math.Abs(b)), float.Epsilon * 8f);
-		}
-
-		// Halves go to the even neighbour, as System.Math.Round does.
-		public static int RoundToInt(float f) { return (int)System.Math.Round(f); }
-		public static int FloorToInt(float f) { return (int)System.Math.Floor(f); }
 	}
 
 	public struct Color
@@ -522,11 +514,6 @@ namespace UnityEngine
 		{
 			get { return m_Direction; }
 			set { m_Direction = value.normalized; }
-		}
-
-		public Vector3 GetPoint(float distance)
-		{
-			return m_Origin + m_Direction * distance;
 		}
 
 		public override string ToString()

@@ -1,6 +1,7 @@
 // Stand-in for Unity's 2D physics (UnityEngine): part of the plain Unity stand-in; only overlap and ray queries and contact messages, no forces.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
@@ -169,20 +170,9 @@ namespace UnityEngine
 
 		static Collider2D FirstOverlap(Shape2D query)
 		{
-			List<GameObject> objects = Runtime.objects;
-			for (int i = 0; i < objects.Count; i++)
-			{
-				GameObject go = objects[i];
-				if (!go.activeInHierarchy)
-					continue;
-				List<Component> components = go.components;
-				for (int j = 0; j < components.Count; j++)
-				{
-					Collider2D c = components[j] as Collider2D;
-					if (c != null && c.enabled && Shape2D.Overlap(query, c.WorldShape()))
-						return c;
-				}
-			}
+			foreach (Collider2D c in ActiveColliders())
+				if (Shape2D.Overlap(query, c.WorldShape()))
+					return c;
 			return null;
 		}
 
@@ -203,15 +193,7 @@ namespace UnityEngine
 					hits.Add(new RaycastHit2D(c, new Vector2(origin.x + dx * t, origin.y + dy * t), t));
 			}
 			// Stable: equal distances keep the colliders' order.
-			List<RaycastHit2D> sorted = new List<RaycastHit2D>(hits.Count);
-			foreach (RaycastHit2D h in hits)
-			{
-				int i = sorted.Count;
-				while (i > 0 && sorted[i - 1].distance > h.distance)
-					i--;
-				sorted.Insert(i, h);
-			}
-			return sorted;
+			return hits.OrderBy(h => h.distance).ToList();
 		}
 
 		// Enabled colliders on active objects, as UnityHost.FindAll<Collider2D>() lists them, but read

@@ -71,7 +71,6 @@ namespace UnityEngine.UI
 	public class Text : Graphic
 	{
 		public string text = "";
-		public int fontSize = 14;
 	}
 
 	public class Image : Graphic
@@ -188,15 +187,6 @@ namespace UnityEngine.UI
 			return false;
 		}
 
-		public bool AnyTogglesOn()
-		{
-			foreach (Toggle t in Members())
-			{
-				if (t.isOn)
-					return true;
-			}
-			return false;
-		}
 	}
 
 	/// <summary>Setting value (kept in 0..1) calls onValueChanged when it changes.</summary>
