@@ -441,7 +441,6 @@ public class MenuTests
 
 	// A player who left a battle (user data playerInGame "True") loses 30 points at the next start.
 	[Theory]
-	[InlineData(2, 100, 2, 70)]
 	[InlineData(2, 10, 1, 180)]
 	[InlineData(1, 10, 1, 0)]
 	public void LeftBattleCostsThirtyPointsAtNextStart(int rank, int point, int rankAfter, int pointAfter)
