@@ -137,7 +137,7 @@ public class PhotonView : Photon.MonoBehaviour
 			if (method == null)
 				continue;
 			found = true;
-			method.Invoke(script, BindingFlags.DoNotWrapExceptions, null, Fill(method, args), null);
+			method.Invoke(script, BindingFlags.DoNotWrapExceptions, null, Messages.fill(method, args), null);
 		}
 		if (!found)
 			Debug.LogError("PhotonView " + id + " (" + name + ") has no [PunRPC] method \"" + methodName + "\" taking these " + args.Length + " arguments.");
@@ -194,16 +194,5 @@ public class PhotonView : Photon.MonoBehaviour
 				return false;
 		}
 		return true;
-	}
-
-	static object[] Fill(MethodInfo m, object[] args)
-	{
-		ParameterInfo[] ps = m.GetParameters();
-		if (ps.Length == args.Length)
-			return args;
-		object[] full = new object[ps.Length];
-		for (int i = 0; i < ps.Length; i++)
-			full[i] = i < args.Length ? args[i] : ps[i].DefaultValue;
-		return full;
 	}
 }

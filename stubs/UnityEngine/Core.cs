@@ -319,7 +319,8 @@ namespace UnityEngine
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
 		internal bool done;
-		internal object waitingOn;
+		internal float resumeAt;
+		internal int frame;
 	}
 
 	public class YieldInstruction
@@ -932,12 +933,9 @@ namespace UnityEngine
 				co.done = true;
 				return;
 			}
-			if (current is WaitForSeconds)
-				co.waitingOn = Time.time + ((WaitForSeconds)current).seconds;
-			else if (current is IEnumerator)
-				co.waitingOn = co.owner.StartCoroutine((IEnumerator)current);
-			else
-				co.waitingOn = current;
+			// `yield return null` waits for the next frame, WaitForSeconds for its time.
+			co.resumeAt = current is WaitForSeconds ? Time.time + ((WaitForSeconds)current).seconds : 0f;
+			co.frame = Time.frameCount;
 		}
 
 		static void runCoroutines()
@@ -949,9 +947,7 @@ namespace UnityEngine
 					co.done = true;
 					continue;
 				}
-				if (co.waitingOn is float && Time.time < (float)co.waitingOn - 1e-5f)
-					continue;
-				if (co.waitingOn is Coroutine && !((Coroutine)co.waitingOn).done)
+				if (co.frame == Time.frameCount || Time.time < co.resumeAt - 1e-5f)
 					continue;
 				advance(co);
 			}

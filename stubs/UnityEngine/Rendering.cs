@@ -80,7 +80,6 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float aspect = 16f / 9f;
 
@@ -146,8 +145,6 @@ namespace UnityEngine
 	/// <summary>Plays nothing: remembers each clip it was asked to play in played.</summary>
 	public class AudioSource : Behaviour
 	{
-		public AudioClip clip;
-		public float volume = 1f;
 		public List<AudioClip> played = new List<AudioClip>();
 
 		public void PlayOneShot(AudioClip clip)
@@ -156,11 +153,6 @@ namespace UnityEngine
 		}
 
 		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			played.Add(clip);
-		}
-
-		public void Play()
 		{
 			played.Add(clip);
 		}

@@ -17,11 +17,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			listeners.Remove(call);
-		}
-
 		public void RemoveAllListeners()
 		{
 			listeners.Clear();
@@ -41,11 +36,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
 		}
 
 		public void RemoveAllListeners()
@@ -215,19 +205,14 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>Setting text calls onValueChanged when it changes; the host calls onEndEdit when editing ends.</summary>
+	/// <summary>The host calls onEndEdit when editing ends.</summary>
 	public class InputField : Selectable
 	{
 		public class SubmitEvent : UnityEvent<string>
 		{
 		}
 
-		public class OnChangeEvent : UnityEvent<string>
-		{
-		}
-
 		public SubmitEvent onEndEdit = new SubmitEvent();
-		public OnChangeEvent onValueChanged = new OnChangeEvent();
 
 		[SerializeField]
 		string m_Text = "";
@@ -235,14 +220,7 @@ namespace UnityEngine.UI
 		public string text
 		{
 			get { return m_Text; }
-			set
-			{
-				string v = value ?? "";
-				if (v == m_Text)
-					return;
-				m_Text = v;
-				onValueChanged.Invoke(v);
-			}
+			set { m_Text = value ?? ""; }
 		}
 	}
 }
