@@ -806,13 +806,21 @@ namespace UnityEngine
 							awake(c);
 		}
 
+		// go and the children below it that are active themselves: those whose state changed.
+		static IEnumerable<Transform> activeSubtree(Transform t)
+		{
+			yield return t;
+			foreach (Transform c in t.children.ToArray())
+				if (c.gameObject._active)
+					foreach (Transform d in activeSubtree(c))
+						yield return d;
+		}
+
 		internal static void activeChanged(GameObject go, bool nowActive)
 		{
-			foreach (Transform t in subtree(go.transform).ToArray())
+			foreach (Transform t in activeSubtree(go.transform).ToArray())
 			{
 				GameObject g = t.gameObject;
-				if (g != go && !g._active)
-					continue;
 				foreach (Component c in g.components.ToArray())
 				{
 					var b = c as Behaviour;
