@@ -1142,13 +1142,16 @@ namespace UnityEngine
 			Runtime.posted.Add(a);
 		}
 
-		internal static IEnumerable<T> FindAll<T>() where T : Component
+		// A snapshot, so scripts called while it is walked may add or remove objects.
+		internal static List<T> FindAll<T>() where T : Component
 		{
-			foreach (GameObject go in Runtime.objects.ToArray())
+			var found = new List<T>();
+			foreach (GameObject go in Runtime.objects)
 				if (go.activeInHierarchy)
-					foreach (Component c in go.components.ToArray())
+					foreach (Component c in go.components)
 						if (c is T && !c.destroyed)
-							yield return (T)c;
+							found.Add((T)c);
+			return found;
 		}
 
 		internal static IEnumerable<MonoBehaviour> AllScripts()

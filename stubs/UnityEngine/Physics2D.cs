@@ -196,27 +196,9 @@ namespace UnityEngine
 			return hits.OrderBy(h => h.distance).ToList();
 		}
 
-		// Enabled colliders on active objects, as UnityHost.FindAll<Collider2D>() lists them, but read
-		// from the core's live lists without copying (queries call no scripts, so nothing changes
-		// meanwhile): the map's path grid makes thousands of queries in one frame.
 		static List<Collider2D> ActiveColliders()
 		{
-			List<Collider2D> list = new List<Collider2D>();
-			List<GameObject> objects = Runtime.objects;
-			for (int i = 0; i < objects.Count; i++)
-			{
-				GameObject go = objects[i];
-				if (!go.activeInHierarchy)
-					continue;
-				List<Component> components = go.components;
-				for (int j = 0; j < components.Count; j++)
-				{
-					Collider2D c = components[j] as Collider2D;
-					if (c != null && c.enabled)
-						list.Add(c);
-				}
-			}
-			return list;
+			return UnityHost.FindAll<Collider2D>().FindAll(c => c.enabled);
 		}
 
 		/// <summary>Called by the core after Simulate: on the frame the left button goes down, OnMouseDown to the scripts of the collider under the mouse.</summary>
