@@ -88,6 +88,7 @@ public class ScriptShare : Photon.PunBehaviour
         if (typeGame == 0 || typeGame == 2)
         {
             stat.nbrGamePlay++;
+            stat.SetUserStatsData(1);
             quest.questUpdate(1, false, 0);
             fillPanelEnd();
             InvokeRepeating("builtMenuScore", 1f, 1f);
@@ -403,6 +404,7 @@ public class ScriptShare : Photon.PunBehaviour
                     l.gameObject.SetActive(false);
                 }
                 t.transform.Find("imageDeath").gameObject.SetActive(true);
+                majPlayerInfoMenu(nam[0], 0, true, false);
             }
         }
     }
@@ -424,9 +426,9 @@ public class ScriptShare : Photon.PunBehaviour
             nbrPlayer = 1;
             GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = nbrPlayer + "st !";
             CancelInvoke();
+            stat.nbrGameWin++;
             calcRankAndCoin();
             StartCoroutine(panelEnd());
-            stat.nbrGameWin++;
             SA.Analytics.Google.Manager.Client.SendScreenHit("Victory");
             GameObject.Find("Canvas").transform.Find("panelend").gameObject.SetActive(true);
 
@@ -456,7 +458,7 @@ public class ScriptShare : Photon.PunBehaviour
         {
             draw = true;
         }
-        if (this.gameover && concede == false)
+        if (this.gameover && concede == false && !GameObject.Find("Canvas").transform.Find("panelend").gameObject.activeSelf)
         {
             print("GAMEOVERHERE");
             GameObject.Find("Canvas").transform.Find("panelend").gameObject.SetActive(true);

@@ -10,6 +10,15 @@ public class MatchEndTests
 {
 	static List<string> Hits { get { return SA.Analytics.Google.Manager.Client.hits; } }
 
+	// A statistic as the PlayFab server holds it.
+	static int Server(string name)
+	{
+		List<PlayFab.ClientModels.StatisticValue> stats = null;
+		PlayFab.PlayFabClientAPI.GetPlayerStatistics(new PlayFab.ClientModels.GetPlayerStatisticsRequest(), r => stats = r.Statistics, null);
+		Game.Until(() => stats != null);
+		return stats.First(v => v.StatisticName == name).Value;
+	}
+
 	static Transform Row(string name)
 	{
 		return Play.UI("scoreInfoLife").Cast<Transform>().First(r => r.Find("playerName").GetComponent<Text>().text == name);
@@ -82,7 +91,7 @@ public class MatchEndTests
 		Play.Run(3.2f);
 		Assert.Equal(new[] { true, true, false }, Row("bob").Find("life").Cast<Transform>().Select(l => l.gameObject.activeSelf));
 		PhotonServer.RemoveRemotePlayer("ann ");
-		UnityHost.Step();
+		Play.Run(0.4f);
 		Assert.True(Row("ann ").Find("imageDeath").gameObject.activeSelf);
 		Assert.All(Row("ann ").Find("life").Cast<Transform>(), l => Assert.False(l.gameObject.activeSelf));
 	}
@@ -148,6 +157,27 @@ public class MatchEndTests
 		Assert.Equal(coins, s.coinWin);
 		Assert.Equal(newRank, s.stat.rank);
 		Assert.Equal(newPoint, s.stat.point);
+		UnityHost.Run(0.2f);
+		Assert.Equal(1, Server("nbrGamePlay"));
+		Assert.Equal(knockedOut == 4 ? 1 : 0, Server("nbrGameWin"));
+	}
+
+	[Fact]
+	public void DefeatIsPaidOnceThoughOthersGoOutLater()
+	{
+		ScriptShare s = Play.Start(0);
+		s.Me().nbrLife = 1;
+		Play.Hit(s.Me(), 100);
+		UnityHost.Run(0.2f);
+		int gold = Game.Info.gold;
+		List<PlayerAction> ias = Play.Ias();
+		KnockOut(ias.Take(2));
+		Play.Run(0.4f);
+		Assert.Equal("5rd", Play.Text("panelend/victoryDefeat/place"));
+		Assert.Equal(10, s.coinWin);
+		Assert.Equal(gold, Game.Info.gold);
+		Assert.Equal(0, s.stat.point);
+		Assert.True(Row(ias[0].playerName).Find("imageDeath").gameObject.activeSelf); // marked at the next elimination
 	}
 
 	[Fact]
