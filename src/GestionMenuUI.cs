@@ -13,13 +13,14 @@ public class GestionMenuUI : MonoBehaviour {
     private bool statActive = false;
 
     /// <summary>
-    /// Plays the slide-out animation, then waits half a second.
+    /// Plays the slide-out animation, then deactivates the panel half a second later.
     /// </summary>
     private IEnumerator unactiveMe(GameObject gg, bool playAnim){
         if(playAnim)
             gg.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
         
         yield return new WaitForSeconds(0.5f);
+        gg.SetActive(false);
     }
 
     public void buttonShopClick(){

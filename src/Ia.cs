@@ -138,7 +138,7 @@ public class Ia : Photon.PunBehaviour {
 		for (int i=0; i<pa.item.Length;i++){
 			if(pa.item[i]==1)
 				itemHealCount++;
-			if(itemHealCount>1){
+			if(itemHealCount>1 && pa.item[i]==1){
 				pa.heal(false, i+1);
 			}
 		}

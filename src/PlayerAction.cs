@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 public class PlayerAction : Photon.MonoBehaviour {
 
@@ -25,6 +26,7 @@ public class PlayerAction : Photon.MonoBehaviour {
 	public ScriptShare _s;
 	private Transform eatBullets;
 	private SpawnPlayer spawnPlayer;
+	private List<GameObject> eatPool = new List<GameObject>();
 
 	void Awake () 
 	{
@@ -49,14 +51,21 @@ public class PlayerAction : Photon.MonoBehaviour {
 
 	void Start () 
 	{
-		// The owner creates the pooled orbit bottles once; Eat.Start puts them inactive under
-		// EatBullets. Data is [name, sprite, sens, speed, not eatable, inactive].
+		fillEatPool();
+	}
+
+	// The owner keeps limitEat pooled orbit bottles; Eat.Start puts them inactive under
+	// EatBullets. A wall destroys a thrown one, which is made again here. Data is [name, sprite,
+	// sens, speed, not eatable, inactive].
+	void fillEatPool()
+	{
 		if(photonView.isMine)
 		{
-			for(int i=0;i<limitEat;i++)
+			eatPool.RemoveAll(b => b==null);
+			for(int i=eatPool.Count;i<limitEat;i++)
 			{
 				object [] data = new object[] { gameObject.name, Random.Range(0,8), Random.Range(0,2)==0?1:-1, Random.Range(100f,200f), false, false };
-				PhotonNetwork.Instantiate(_s.eatSpawnTransform.name, transform.position, Quaternion.identity, 0, data);
+				eatPool.Add(PhotonNetwork.Instantiate(_s.eatSpawnTransform.name, transform.position, Quaternion.identity, 0, data));
 			}
 		}
 	}
@@ -70,6 +79,7 @@ public class PlayerAction : Photon.MonoBehaviour {
 	// Eat.calculPosition spreads around the player; a new one (needToward) eases to its slot.
 	void LateUpdate () 
 	{
+		fillEatPool();
 		Eat first=null;
 		nbrEat=0;
 		foreach(Transform t in eatBullets)

@@ -20,5 +20,6 @@ public class QuestObject : MonoBehaviour
     {
         gg.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
         yield return new WaitForSeconds(0.5f);
+        gg.SetActive(false);
     }
 }

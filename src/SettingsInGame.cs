@@ -16,9 +16,8 @@ public class SettingsInGame : MonoBehaviour
         settings = GameObject.Find("Menu").transform.Find("menuPlay").Find("playBanner").Find("settings");
         uiSound = settings.Find("sounds").GetComponent<Scrollbar>();
         uiTextValue = settings.Find("valueSound").GetComponent<Text>();
-        // With no saved "volume" key GetFloat returns 0, so a first launch starts muted.
-        AudioListener.volume = PlayerPrefs.GetFloat("volume");
-        float v = PlayerPrefs.GetFloat("volume");
+        AudioListener.volume = PlayerPrefs.GetFloat("volume", 1f);
+        float v = PlayerPrefs.GetFloat("volume", 1f);
         uiSound.value = v;
         // Truncates rather than rounds, so 0.999 shows 99% and 0.5 shows 50%.
         uiTextValue.text = "sound : "+(int)(v*100)+"%";

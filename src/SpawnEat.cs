@@ -40,7 +40,7 @@ public class SpawnEat : Photon.MonoBehaviour
         object[] type = new object[1];
         
         int rand = Random.Range(0, 100);
-        if (rand > 0 && rand < 25){
+        if (rand >= 0 && rand < 25){
             type = new object[] { 1 };
         }else if (rand >= 25 && rand < 40){ 
             type = new object[] { 2 };

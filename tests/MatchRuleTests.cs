@@ -215,6 +215,8 @@ public class MatchRuleTests
 		me.buttonShoot.onClick.Invoke();
 		UnityHost.Run(0.3f);
 		Assert.False(b);
+		Play.Carry(me, me.limitEat);
+		Assert.Equal(me.limitEat, me.nbrEat);
 	}
 
 	[Theory]
@@ -259,12 +261,13 @@ public class MatchRuleTests
 		PlayerAction ia = Play.Only(new Vector3(-20, 20, 0))[0];
 		Play.Hit(ia, 50);
 		Play.Drop(1, ia.transform.position);
+		Play.Drop(1, ia.transform.position);
 		Play.Drop(4, ia.transform.position);
 		UnityHost.Step();
-		Assert.Equal(new[] { 1, 4, 0 }, ia.item);
+		Assert.Equal(new[] { 1, 1, 4 }, ia.item);
 		Play.Decide(ia);
 		Assert.Equal(100, ia.health);
-		Assert.Equal(new[] { 0, 0, 0 }, ia.item);
+		Assert.Equal(new[] { 1, 0, 0 }, ia.item); // the second potion drunk, the first kept
 		Assert.Single(GameObject.FindGameObjectsWithTag("bomb"));
 	}
 

@@ -98,6 +98,9 @@ public class MatchTests
 		SpawnEat se = GameObject.Find("spawnEat").GetComponent<SpawnEat>();
 		Assert.Equal(Layouts.Bottles, Play.Kids("spawnEat").Count(t => t.GetComponent<Eat>().isEatable));
 		Assert.Equal(0, se.nbrItem);
+		Random.InitState(146); // the next item roll is 0: a potion
+		typeof(SpawnEat).GetMethod("invokeItem", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(se, null);
+		Assert.Single(GameObject.FindGameObjectsWithTag("item"));
 		Play.Run(8);
 		Assert.Equal(se.maxItem + 1, se.nbrItem);
 		Assert.InRange(Play.Kids("spawnEat").Count(t => t.tag == "item"), 1, se.maxItem + 1);

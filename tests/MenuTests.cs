@@ -387,6 +387,7 @@ public class MenuTests
 		Game.Menu();
 		Transform banner = MenuPlay.Find("playBanner");
 		SettingsInGame settings = GameObject.Find("menuUI").GetComponent<SettingsInGame>();
+		Assert.Equal("sound : 100%", Txt(banner, "settings/valueSound"));
 		settings.activeUnactiveSettings();
 		Assert.True(banner.Find("settings").gameObject.activeSelf);
 		Assert.False(banner.Find("playButton").gameObject.activeSelf);
@@ -414,6 +415,10 @@ public class MenuTests
 		quest.OnMouseDownEvent();
 		Assert.Contains(quest.questButtonPaper, quest.source.played);
 		Assert.True(quest.transform.Find("Panel").GetComponent<GUIAnimFREE>().movedIn);
+		quest.OnMouseUpEvent();
+		UnityHost.Run(0.5f);
+		Assert.False(ui.shop.activeSelf);
+		Assert.False(quest.transform.Find("Panel").gameObject.activeSelf);
 		Transform fb = net.facebookPanel;
 		Toggle friend = fb.Find("panelPlayer/friend1/Toggle").GetComponent<Toggle>();
 		friend.isOn = true;
