@@ -418,11 +418,11 @@ public class MyNetworkManager : Photon.PunBehaviour {
 	private void UpdatePlayerCount (bool addPlayer, string displayName,string skinsName)
 	{
 		if (addPlayer) {
-			// Slot index is the count before this join. p_loading holds 5 slots, so a sixth join
-			// would go out of range.
+			// Slot index is the count of players listed before this join (joins received less
+			// leaves). p_loading holds 5 slots, so a sixth join would go out of range.
 			p_loading[playerCount]=new  PlayerBattleLoading(displayName, skinsName);
 			majPLoading();
-			playerCount=PhotonNetwork.room.playerCount;
+			playerCount++;
 			
 			if(PhotonNetwork.isMasterClient){
 				// Each join restarts the 7s launch countdown.
@@ -438,15 +438,17 @@ public class MyNetworkManager : Photon.PunBehaviour {
 			}
 			
 		} else if(!addPlayer) {
-			playerCount=PhotonNetwork.room.playerCount;
-			// The leaver's own client leaves the room; other clients blank the slot at the new
-			// player count.
+			// The leaver's own client leaves the room; other clients remove the leaver's entry, found
+			// by its pseudo (the name before '-'), and move the entries below it up.
 			if(displayName == PhotonNetwork.playerName)
 			{
 				PhotonNetwork.LeaveRoom();
 				p_loading=null;
 				
 			}else{
+				int i=System.Array.FindIndex(p_loading, p => p != null && p.playerName == displayName.Split('-')[0]);
+				System.Array.Copy(p_loading, i+1, p_loading, i, playerCount-i-1);
+				playerCount--;
 				p_loading[playerCount] = new PlayerBattleLoading(string.Empty, string.Empty);
 				majPLoading();
 			}
@@ -460,7 +462,7 @@ public class MyNetworkManager : Photon.PunBehaviour {
 		if (addPlayer) {
 			p_loading[playerCount]=new  PlayerBattleLoading(displayName, skinsName);
 			majPLoading();
-			playerCount=PhotonNetwork.room.playerCount;
+			playerCount++;
 			// Friends rooms launch only when the room is full, with no countdown.
 			if(playerCount>=PhotonNetwork.room.maxPlayers && PhotonNetwork.isMasterClient)
 			{
@@ -468,13 +470,15 @@ public class MyNetworkManager : Photon.PunBehaviour {
 				PhotonNetwork.room.open = false;
 			}
 		} else if(!addPlayer) {
-			playerCount=PhotonNetwork.room.playerCount;
 			if(displayName == PhotonNetwork.playerName)
 			{
 				PhotonNetwork.LeaveRoom();
 				p_loading=null;
 				
 			}else{
+				int i=System.Array.FindIndex(p_loading, p => p != null && p.playerName == displayName.Split('-')[0]);
+				System.Array.Copy(p_loading, i+1, p_loading, i, playerCount-i-1);
+				playerCount--;
 				p_loading[playerCount] = new PlayerBattleLoading(string.Empty, string.Empty);
 				majPLoading();
 			}

@@ -200,6 +200,24 @@ public class MenuTests
 		Game.Until(() => SceneManager.GetActiveScene().name == "last man standing", 3);
 	}
 
+	// A late joiner gets the room's buffered joins before its own; a leaver's row goes, the rows below move up.
+	[Fact]
+	public void BattleLobbyListsPlayersInJoinOrder()
+	{
+		MyNetworkManager net = Game.Menu("bob");
+		PhotonServer.AddRoom("battle", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 0 } }, 5, 4);
+		foreach (string n in new[] { "ann", "kid", "lou", "joe" })
+			PhotonServer.BufferRpc("battle", net.photonView.viewID, "UpdatePlayerCount", true, n, "Sheriff");
+		net.Connect(0);
+		Game.Until(() => net.playerCount == 5);
+		Transform slots = net.panelBattleLobby.transform.Find("panelPlayer");
+		string Rows() { string r = ""; foreach (Transform t in slots) r += t.Find("waiting").gameObject.activeSelf ? "- " : Txt(t, "playerName") + " "; return r; }
+		Assert.Equal("ann kid lou joe bob ", Rows());
+		net.photonView.RPC("UpdatePlayerCount", PhotonTargets.All, false, "kid-12345", "");
+		Assert.Equal("ann lou joe bob - ", Rows());
+		Assert.Equal(4, net.playerCount);
+	}
+
 	[Theory]
 	[InlineData(0, "UpdatePlayerCount", 4)]
 	[InlineData(2, "UpdatePlayerCountFriends", 1)]

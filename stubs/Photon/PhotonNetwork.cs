@@ -172,8 +172,18 @@ public static class PhotonNetwork
 				Broadcast("OnPhotonRandomJoinFailed", new object[] { new object[] { (short)32760, "No match found" } });
 				return;
 			}
+			List<BufferedRpc> cached = new List<BufferedRpc>(found.buffered);
 			Enter(found);
 			Broadcast("OnJoinedRoom");
+			// The room's buffered RPCs come right after the join, before any this client sends.
+			foreach (BufferedRpc rpc in cached)
+			{
+				PhotonView view = FindView(rpc.viewID);
+				if (view == null)
+					Debug.LogWarning("Buffered RPC \"" + rpc.methodName + "\" dropped: no PhotonView " + rpc.viewID + " on this client.");
+				else
+					view.Receive(rpc.methodName, rpc.args);
+			}
 		});
 		return true;
 	}

@@ -14,6 +14,7 @@ internal class ServerRoom
 	public List<object> lobbyKeys = new List<object>();
 	public List<PhotonPlayer> players = new List<PhotonPlayer>();
 	public int nextActor = 1;
+	public List<BufferedRpc> buffered = new List<BufferedRpc>();
 
 	public bool IsFull { get { return maxPlayers > 0 && players.Count >= maxPlayers; } }
 
@@ -59,6 +60,21 @@ internal class ServerRoom
 				return p;
 		}
 		return null;
+	}
+}
+
+// An RPC sent buffered: its room replays it, in order, to a player who joins later.
+internal class BufferedRpc
+{
+	public int viewID;
+	public string methodName;
+	public object[] args;
+
+	public BufferedRpc(int viewID, string methodName, object[] args)
+	{
+		this.viewID = viewID;
+		this.methodName = methodName;
+		this.args = args;
 	}
 }
 
@@ -131,6 +147,19 @@ public static class PhotonServer
 			if (newMaster != null)
 				PhotonNetwork.Broadcast("OnMasterClientSwitched", newMaster);
 		});
+	}
+
+	// A remote player's buffered RPC to a view (scene views have the same id on every client),
+	// kept in its room for players who join it later.
+	public static void BufferRpc(string roomName, int viewID, string methodName, params object[] args)
+	{
+		ServerRoom room = PhotonNetwork.FindRoom(roomName);
+		if (room == null)
+		{
+			Debug.LogError("PhotonServer: no room named \"" + roomName + "\".");
+			return;
+		}
+		room.buffered.Add(new BufferedRpc(viewID, methodName, args));
 	}
 
 	// What a remote player's PhotonNetwork.Instantiate makes appear on this client.

@@ -88,6 +88,7 @@ public class PhotonView : Photon.MonoBehaviour
 
 	// To the [PunRPC] methods of this object's scripts, also when it is inactive. All targets run
 	// here at once, the ViaServer ones a frame later, Others nowhere (there is no other client).
+	// The Buffered ones are also kept in the room for players who join it later.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (this == null)
@@ -100,29 +101,34 @@ public class PhotonView : Photon.MonoBehaviour
 		if (id == 0)
 			viewID = PhotonNetwork.NewViewId();
 		object[] args = parameters ?? new object[0];
+		if (target == PhotonTargets.AllBuffered || target == PhotonTargets.AllBufferedViaServer)
+			PhotonNetwork.room.server.buffered.Add(new BufferedRpc(id, methodName, args));
 		switch (target)
 		{
 			case PhotonTargets.Others:
 				return;
 			case PhotonTargets.AllViaServer:
 			case PhotonTargets.AllBufferedViaServer:
-				PhotonNetwork.Answer(() =>
-				{
-					if (this == null)
-						return;
-					try
-					{
-						Execute(methodName, args);
-					}
-					catch (Exception e)
-					{
-						Debug.LogException(e);
-					}
-				});
+				PhotonNetwork.Answer(() => Receive(methodName, args));
 				return;
 			default:
 				Execute(methodName, args);
 				return;
+		}
+	}
+
+	// An RPC coming from the server: an exception in it is logged, as PUN does.
+	internal void Receive(string methodName, object[] args)
+	{
+		if (this == null)
+			return;
+		try
+		{
+			Execute(methodName, args);
+		}
+		catch (Exception e)
+		{
+			Debug.LogException(e);
 		}
 	}
 
