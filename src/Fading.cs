@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>
-/// On "Main Camera": the screen fade before and after a scene change. Nothing is drawn here, alpha
-/// holds the fade (0 clear, 1 black).
+/// On "Main Camera": the screen fade before and after a scene change; alpha is the fade
+/// (0 clear, 1 black).
 /// </summary>
 public class Fading : MonoBehaviour {
 

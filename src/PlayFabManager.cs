@@ -62,8 +62,6 @@ public class PlayFabManager : MonoBehaviour
 		{
 			Debug.Log("Got error logging in");
 			Debug.Log(error.ErrorMessage);
-			GetComponent<PlayerInfo>().loading.text = "Connection failed, retrying...";
-			Invoke("login", 2f);
 		});
 	}
 }

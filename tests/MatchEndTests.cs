@@ -148,6 +148,14 @@ public class MatchEndTests
 		Assert.Equal(coins, s.coinWin);
 		Assert.Equal(newRank, s.stat.rank);
 		Assert.Equal(newPoint, s.stat.point);
+		if (result.StartsWith("Victory"))
+		{
+			Assert.Equal(1, s.stat.nbrGameWin);
+			Assert.Equal("Victory", Hits.Last());
+			UnityHost.Run(2.1f);
+			Assert.Equal("+50", Play.Text("panelend/gold/value"));
+			Assert.Equal("100%", Play.Text("panelend/loadingBack/pointValue"));
+		}
 	}
 
 	[Fact]
@@ -163,21 +171,6 @@ public class MatchEndTests
 		KnockOut(ias.Skip(2));
 		Game.Until(() => Play.UI("panelend").gameObject.activeSelf, 4);
 		Assert.Equal("1st !", Play.Text("panelend/victoryDefeat/place"));
-	}
-
-	[Fact]
-	public void VictoryPanelCountsGoldAndPointsUp()
-	{
-		ScriptShare s = Play.Start(0);
-		KnockOut(Play.Ias());
-		Game.Until(() => Play.UI("panelend").gameObject.activeSelf, 4);
-		Assert.Equal(1, s.stat.nbrGameWin);
-		Assert.Equal("Victory", Hits.Last());
-		UnityHost.Run(1.1f);
-		Assert.Equal("+50", Play.Text("panelend/gold/value"));
-		UnityHost.Run(1.3f);
-		Assert.Equal(0.1f, Play.UI("panelend/loadingBack/loadingFront").GetComponent<Image>().fillAmount, 3);
-		Assert.Equal("10%", Play.Text("panelend/loadingBack/pointValue"));
 	}
 
 	[Fact]

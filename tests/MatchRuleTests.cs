@@ -272,15 +272,14 @@ public class MatchRuleTests
 	public void SimpleIaHeadsForTheNearestBottle()
 	{
 		Play.Start(1);
-		GameObject bot = new GameObject("simple");
+		PlayerAction bot = Play.Only(new Vector3(-40, 40, 0))[0];
 		new GameObject("head").transform.SetParent(bot.transform, false);
-		new GameObject("EatBullets").transform.SetParent(bot.transform, false);
-		bot.transform.position = new Vector3(-40, 40, 0);
 		Eat near = Play.Bottles().First();
 		near.transform.position = new Vector3(-38, 40, 0);
-		SimpleIa ia = bot.AddComponent<SimpleIa>();
+		SimpleIa ia = bot.gameObject.AddComponent<SimpleIa>();
 		UnityHost.Run(0.2f);
 		Assert.Equal(near.transform, ia.target);
 		Assert.True(bot.transform.position.x > -40);
+		Assert.Empty(UnityHost.Errors);
 	}
 }

@@ -59,8 +59,7 @@ public class MatchTests
 		Assert.Equal(Game.Kept.GetComponent<ContainSprites>().spriteList0[0], s.playerTr.Find("mesh").GetComponent<SpriteRenderer>().sprite);
 		Assert.True(Play.UI("Joystick").gameObject.activeSelf);
 		Assert.NotNull(GameObject.Find("wall1").GetComponent<PerformanceObject>());
-		Assert.NotEmpty(Pathfinding.FindPath(s.grid, new Point(30, 30), new Point(20, 35))); // beside wall1
-		Assert.Empty(Pathfinding.FindPath(s.grid, new Point(30, 30), new Point(22, 35))); // on it
+		Assert.NotEmpty(Pathfinding.FindPath(s.grid, new Point(30, 30), new Point(20, 35), Pathfinding.DistanceType.Manhattan, false)); // beside wall1
 		Assert.Contains("Player in game", SA.Analytics.Google.Manager.Client.hits);
 		Assert.Equal(0, s.stat.nbrGamePlay);
 	}

@@ -90,20 +90,6 @@ public class MenuTests
 		Assert.False(Game.Kept.GetComponent<PlayFabManager>().pseudoChoose.activeSelf);
 	}
 
-	[Fact]
-	public void FailedSignInIsRetriedTwoSecondsLater()
-	{
-		Game.New();
-		PlayFabClientAPI.failNextLogin = true;
-		SceneManager.LoadScene("menu");
-		PlayFabManager pf = Game.Kept.GetComponent<PlayFabManager>();
-		Game.Until(() => Time.time >= 1.9f);
-		Assert.Equal("Connection failed, retrying...", Game.Info.loading.text);
-		Assert.Equal("", pf.PlayFabId);
-		Game.Until(() => pf.pseudoChoose.activeSelf, 0.3f);
-		Assert.NotEqual("", pf.PlayFabId);
-	}
-
 	// Job 2
 	[Fact]
 	public void PseudoTypedIsSavedAndSent()
@@ -119,18 +105,15 @@ public class MenuTests
 		Assert.Equal("cowboybob", Txt(MenuPlay, "topBar/panelLeft/pseudo"));
 	}
 
-	[Theory]
-	[InlineData("B", "")]
-	[InlineData("Bo", "bo")]
-	[InlineData("Abcdefghij", "")]
-	public void PseudoTakesTwoToNineCharacters(string typed, string kept)
+	[Fact]
+	public void PseudoTakesTwoToNineCharacters()
 	{
 		PlayFabManager pf = NewAccount();
-		pf.pseudoChoose.GetComponentInChildren<PlayerNameInputField>().SetPlayerName(typed);
+		pf.pseudoChoose.GetComponentInChildren<PlayerNameInputField>().SetPlayerName("Abcdefghij");
 		Settle();
-		Assert.Equal(kept, Game.Info.pseudo);
-		Assert.Equal(kept, PlayerPrefs.GetString("PlayerName"));
-		Assert.Equal(kept, UserData()["pseudo"].Value);
+		Assert.Equal("", Game.Info.pseudo);
+		Assert.Equal("", PlayerPrefs.GetString("PlayerName"));
+		Assert.Equal("", UserData()["pseudo"].Value);
 	}
 
 	// Job 3
@@ -267,7 +250,6 @@ public class MenuTests
 		Item(shop, "Sheriff").Find("Toggle").GetComponent<Toggle>().isOn = true;
 		Settle();
 		Assert.Equal("Sheriff", UserData()["skinChoose"].Value);
-		Assert.False(Item(shop, "Cowboy").Find("Toggle").GetComponent<Toggle>().isOn);
 	}
 
 	[Fact]

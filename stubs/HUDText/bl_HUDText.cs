@@ -4,7 +4,6 @@ using UnityEngine;
 
 // One floating text over a target.
 public class HUDTextInfo {
-	public Transform Target;
 	public string Text;
 	public int Size = 12;
 	public Color Color = Color.white;
@@ -14,7 +13,6 @@ public class HUDTextInfo {
 	internal float timeLeft;
 
 	public HUDTextInfo (Transform target, string text) {
-		Target = target;
 		Text = text;
 	}
 }

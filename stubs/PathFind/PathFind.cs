@@ -17,29 +17,6 @@ namespace NesScripts.Controls.PathFind {
 			this.x = x;
 			this.y = y;
 		}
-
-		public override bool Equals (object obj) {
-			Point p = obj as Point;
-			return (object)p != null && p.x == x && p.y == y;
-		}
-
-		public override int GetHashCode () {
-			return x * 7919 + y;
-		}
-
-		public static bool operator == (Point a, Point b) {
-			if ((object)a == null)
-				return (object)b == null;
-			return a.Equals (b);
-		}
-
-		public static bool operator != (Point a, Point b) {
-			return !(a == b);
-		}
-
-		public override string ToString () {
-			return "(" + x + ", " + y + ")";
-		}
 	}
 
 	// The tiles, indexed [x, y]: true where a tile can be walked on.
@@ -60,20 +37,18 @@ namespace NesScripts.Controls.PathFind {
 	}
 
 	public static class Pathfinding {
-		// Manhattan: four neighbours (up, down, left, right). Euclidean: eight, diagonals
-		// included (not across the corner of a blocked tile) unless ignoreDiagonals is set.
+		// Manhattan: four neighbours (up, down, left, right).
 		public enum DistanceType {
-			Euclidean,
 			Manhattan
 		}
 
-		static readonly int[] dx = { 1, -1, 0, 0, 1, 1, -1, -1 };
-		static readonly int[] dy = { 0, 0, 1, -1, 1, -1, 1, -1 };
+		static readonly int[] dx = { 1, -1, 0, 0 };
+		static readonly int[] dy = { 0, 0, 1, -1 };
 
 		// The tiles from 'from' to 'to', leaving out 'from' and ending on 'to', each a new Point.
 		// Empty when there is no path, when a point is off the grid or the target can't be walked
 		// on, or when 'from' is 'to'. The start tile itself need not be walkable.
-		public static List<Point> FindPath (Grid grid, Point from, Point to, DistanceType distance = DistanceType.Euclidean, bool ignoreDiagonals = false) {
+		public static List<Point> FindPath (Grid grid, Point from, Point to, DistanceType distance, bool ignoreDiagonals) {
 			List<Point> path = new List<Point> ();
 			if (!grid.Contains (from.x, from.y) || !grid.Contains (to.x, to.y))
 				return path;
@@ -83,7 +58,6 @@ namespace NesScripts.Controls.PathFind {
 			int w = grid.width;
 			int start = from.x + from.y * w;
 			int goal = to.x + to.y * w;
-			int neighbours = distance == DistanceType.Manhattan || ignoreDiagonals ? 4 : 8;
 
 			float[] cost = new float[w * grid.height];
 			int[] cameFrom = new int[cost.Length];
@@ -95,7 +69,7 @@ namespace NesScripts.Controls.PathFind {
 			cost[start] = 0;
 			// Ordered by estimated total, then by estimate left (nearer the goal first).
 			PriorityQueue<int, (float, float)> open = new PriorityQueue<int, (float, float)> ();
-			float h0 = Estimate (from.x, from.y, to, distance);
+			float h0 = Estimate (from.x, from.y, to);
 			open.Enqueue (start, (h0, h0));
 
 			while (open.Count > 0) {
@@ -107,22 +81,19 @@ namespace NesScripts.Controls.PathFind {
 				closed[current] = true;
 				int cx = current % w;
 				int cy = current / w;
-				for (int n = 0; n < neighbours; n++) {
+				for (int n = 0; n < 4; n++) {
 					int nx = cx + dx[n];
 					int ny = cy + dy[n];
 					if (!grid.Contains (nx, ny) || !grid.walkable[nx, ny])
 						continue;
-					// A diagonal step needs both tiles beside it free.
-					if (n >= 4 && (!grid.walkable[nx, cy] || !grid.walkable[cx, ny]))
-						continue;
 					int next = nx + ny * w;
 					if (closed[next])
 						continue;
-					float c = cost[current] + (n >= 4 ? 1.41421356f : 1f);
+					float c = cost[current] + 1f;
 					if (c < cost[next]) {
 						cost[next] = c;
 						cameFrom[next] = current;
-						float h = Estimate (nx, ny, to, distance);
+						float h = Estimate (nx, ny, to);
 						open.Enqueue (next, (c + h, h));
 					}
 				}
@@ -136,12 +107,8 @@ namespace NesScripts.Controls.PathFind {
 			return path;
 		}
 
-		static float Estimate (int x, int y, Point to, DistanceType distance) {
-			int ax = Math.Abs (to.x - x);
-			int ay = Math.Abs (to.y - y);
-			if (distance == DistanceType.Manhattan)
-				return ax + ay;
-			return (float)Math.Sqrt (ax * ax + ay * ay);
+		static float Estimate (int x, int y, Point to) {
+			return Math.Abs (to.x - x) + Math.Abs (to.y - y);
 		}
 	}
 }

@@ -9,9 +9,6 @@ public static class PhotonNetwork
 {
 	enum ClientState { Disconnected, Connecting, Connected, Joining, Joined, Leaving }
 
-	// PUN's send rate for OnPhotonSerializeView.
-	const float serializeInterval = 0.1f;
-
 	public static PhotonLogLevel logLevel;
 	public static bool autoJoinLobby;
 	public static bool automaticallySyncScene;
@@ -29,7 +26,6 @@ public static class PhotonNetwork
 	static int epoch;
 	static int resets;
 	static bool tickerArmed;
-	static float nextSerialize;
 
 	static PhotonNetwork()
 	{
@@ -40,7 +36,6 @@ public static class PhotonNetwork
 	static void Clear()
 	{
 		logLevel = PhotonLogLevel.ErrorsOnly;
-		autoJoinLobby = true;
 		automaticallySyncScene = false;
 		UseRpcMonoBehaviourCache = false;
 		rooms.Clear();
@@ -53,7 +48,6 @@ public static class PhotonNetwork
 		epoch++;
 		resets++;
 		tickerArmed = false;
-		nextSerialize = 0f;
 	}
 
 	public static bool connected
@@ -103,14 +97,9 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	// On the master server: into the lobby with autoJoinLobby (a frame later).
+	// On the master server: into the lobby (a frame later).
 	static void ToMaster()
 	{
-		if (!autoJoinLobby)
-		{
-			Broadcast("OnConnectedToMaster");
-			return;
-		}
 		Answer(() =>
 		{
 			if (state != ClientState.Connected)
@@ -210,7 +199,6 @@ public static class PhotonNetwork
 				r.lobbyKeys.AddRange(options.CustomRoomPropertiesForLobby);
 			rooms.Add(r);
 			Enter(r);
-			Broadcast("OnCreatedRoom");
 			Broadcast("OnJoinedRoom");
 		});
 		return true;
@@ -437,8 +425,7 @@ public static class PhotonNetwork
 		}
 	}
 
-	// Each frame: a lost connection is noticed, and the views that are mine are serialized
-	// (nobody receives the written data: there is no other client).
+	// Each frame: a lost connection is noticed.
 	static void ArmTicker()
 	{
 		if (tickerArmed)
@@ -456,23 +443,6 @@ public static class PhotonNetwork
 		if ((state == ClientState.Connected || state == ClientState.Joining || state == ClientState.Joined || state == ClientState.Leaving)
 			&& Application.internetReachability == NetworkReachability.NotReachable)
 			Drop();
-		if (currentRoom != null && Time.time >= nextSerialize)
-		{
-			nextSerialize = Time.time + serializeInterval;
-			SerializeMine();
-		}
-	}
-
-	static void SerializeMine()
-	{
-		List<GameObject> done = new List<GameObject>();
-		foreach (PhotonView view in new List<PhotonView>(UnityHost.FindAll<PhotonView>()))
-		{
-			if (view == null || !view.isMine || done.Contains(view.gameObject))
-				continue;
-			done.Add(view.gameObject);
-			SerializeView(view, new PhotonStream(true, null), new PhotonMessageInfo(localPlayer, Time.time));
-		}
 	}
 
 	internal static void SerializeView(PhotonView view, PhotonStream stream, PhotonMessageInfo info)

@@ -103,7 +103,6 @@ public static class PhotonServer
 			return null;
 		PhotonPlayer player = new PhotonPlayer(room.server.nextActor++, name);
 		room.server.players.Add(player);
-		PhotonNetwork.Answer(() => PhotonNetwork.Broadcast("OnPhotonPlayerConnected", player));
 		return player;
 	}
 
@@ -149,15 +148,6 @@ public static class PhotonServer
 	// A remote owner's update of a view: its scripts' OnPhotonSerializeView read the data.
 	public static void Serialize(PhotonView view, double timestamp, params object[] data)
 	{
-		PhotonPlayer sender = null;
-		if (PhotonNetwork.room != null)
-		{
-			foreach (PhotonPlayer p in PhotonNetwork.room.server.players)
-			{
-				if (p.ID == view.ownerId)
-					sender = p;
-			}
-		}
-		PhotonNetwork.SerializeView(view, new PhotonStream(false, data), new PhotonMessageInfo(sender, timestamp));
+		PhotonNetwork.SerializeView(view, new PhotonStream(false, data), new PhotonMessageInfo(timestamp));
 	}
 }

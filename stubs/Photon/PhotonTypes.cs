@@ -127,13 +127,11 @@ public class PhotonStream
 
 public struct PhotonMessageInfo
 {
-	public readonly PhotonPlayer sender;
 	// Server time of the sending, in seconds.
 	public readonly double timestamp;
 
-	public PhotonMessageInfo(PhotonPlayer sender, double timestamp)
+	public PhotonMessageInfo(double timestamp)
 	{
-		this.sender = sender;
 		this.timestamp = timestamp;
 	}
 }

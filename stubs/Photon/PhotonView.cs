@@ -12,7 +12,6 @@ public class PunRPC : Attribute
 public enum PhotonTargets
 {
 	All,
-	Others,
 	AllBuffered,
 	AllViaServer,
 	AllBufferedViaServer
@@ -35,10 +34,8 @@ namespace Photon
 		public virtual void OnJoinedLobby() { }
 		public virtual void OnReceivedRoomListUpdate() { }
 		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
-		public virtual void OnCreatedRoom() { }
 		public virtual void OnJoinedRoom() { }
 		public virtual void OnLeftRoom() { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
 		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
 	}
 }
@@ -87,7 +84,7 @@ public class PhotonView : Photon.MonoBehaviour
 	}
 
 	// To the [PunRPC] methods of this object's scripts, also when it is inactive. All targets run
-	// here at once, the ViaServer ones a frame later, Others nowhere (there is no other client).
+	// here at once, the ViaServer ones a frame later.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (this == null)
@@ -102,8 +99,6 @@ public class PhotonView : Photon.MonoBehaviour
 		object[] args = parameters ?? new object[0];
 		switch (target)
 		{
-			case PhotonTargets.Others:
-				return;
 			case PhotonTargets.AllViaServer:
 			case PhotonTargets.AllBufferedViaServer:
 				PhotonNetwork.Answer(() =>

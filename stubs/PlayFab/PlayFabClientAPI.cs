@@ -12,17 +12,11 @@ namespace PlayFab
 	{
 		public string ErrorMessage;
 		public string ErrorDetails;
-
-		public override string ToString()
-		{
-			return ErrorMessage + (string.IsNullOrEmpty(ErrorDetails) ? "" : " (" + ErrorDetails + ")");
-		}
 	}
 
 	public static class PlayFabClientAPI
 	{
-		// Host switches (example/ and tests only; the game never sets them). Both go back to false on UnityHost.OnReset.
-		public static bool failNextLogin;             // the next login answers an error (server unreachable), then it clears itself
+		// Host switch (example/ and tests only; the game never sets it). Goes back to false on UnityHost.OnReset.
 		public static bool realMoneyPaymentAccepted;  // billing answers paid for purchases not priced in "DR"
 
 
@@ -67,7 +61,6 @@ namespace PlayFab
 			accounts.Clear();
 			signedIn = null;
 			stamp = 0;
-			failNextLogin = false;
 			realMoneyPaymentAccepted = false;
 		}
 
@@ -75,26 +68,10 @@ namespace PlayFab
 
 		public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 		{
-			if (failNextLogin)
-			{
-				failNextLogin = false;
-				Fail(errorCallback, "Cannot reach the PlayFab server", "network error");
-				return;
-			}
-			if (request == null || string.IsNullOrEmpty(request.CustomId))
-			{
-				Fail(errorCallback, "Invalid input parameters", "CustomId is required");
-				return;
-			}
 			Account account;
 			bool created = false;
 			if (!accountsByCustomId.TryGetValue(request.CustomId, out account))
 			{
-				if (request.CreateAccount != true)
-				{
-					Fail(errorCallback, "User not found", "no account has this custom id and CreateAccount is not set");
-					return;
-				}
 				LoadCatalog();
 				account = new Account();
 				account.playFabId = (0x5F0000 + accounts.Count + 1).ToString("X16");
@@ -127,12 +104,7 @@ namespace PlayFab
 			if (request != null && request.Data != null)
 			{
 				foreach (KeyValuePair<string, string> pair in request.Data)
-				{
-					if (pair.Value == null)
-						signedIn.data.Remove(pair.Key);	// a null value removes the key
-					else
-						signedIn.data[pair.Key] = pair.Value;
-				}
+					signedIn.data[pair.Key] = pair.Value;
 			}
 			answer(resultCallback, new UpdateUserDataResult());
 		}
@@ -140,22 +112,9 @@ namespace PlayFab
 		public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
 		{
 			if (!SignedIn(errorCallback)) return;
-			Account account = signedIn;
-			if (request != null && !string.IsNullOrEmpty(request.PlayFabId))
-			{
-				account = accounts.FirstOrDefault(a => a.playFabId == request.PlayFabId);
-				if (account == null)
-				{
-					Fail(errorCallback, "User not found", "no player has PlayFabId " + request.PlayFabId);
-					return;
-				}
-			}
 			Dictionary<string, UserDataRecord> data = new Dictionary<string, UserDataRecord>();
-			foreach (KeyValuePair<string, string> pair in account.data)
-			{
-				if (request == null || request.Keys == null || request.Keys.Count == 0 || request.Keys.Contains(pair.Key))
-					data[pair.Key] = new UserDataRecord { Value = pair.Value };
-			}
+			foreach (KeyValuePair<string, string> pair in signedIn.data)
+				data[pair.Key] = new UserDataRecord { Value = pair.Value };
 			answer(resultCallback, new GetUserDataResult { Data = data });
 		}
 
@@ -167,11 +126,6 @@ namespace PlayFab
 			if (request == null || request.VirtualCurrency != Gold)
 			{
 				Fail(errorCallback, "Virtual currency not found", "the title's only currency is " + Gold);
-				return;
-			}
-			if (request.Amount < 0)
-			{
-				Fail(errorCallback, "Invalid input parameters", "Amount must not be negative");
 				return;
 			}
 			signedIn.gold += request.Amount;
@@ -333,7 +287,7 @@ namespace PlayFab
 			return false;
 		}
 
-		// Answers at once, on the next frame, in the order asked, as a server's replies arrive.
+		// Answers on the next frame, in the order asked, as a server's replies arrive.
 		static void answer<T>(Action<T> callback, T result)
 		{
 			UnityEngine.UnityHost.Post(() =>

@@ -134,7 +134,6 @@ namespace UnityEngine
 		internal bool isAsset;
 		internal bool dontDestroy;
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject(string name)
 		{
@@ -277,11 +276,6 @@ namespace UnityEngine
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
 		public T[] GetComponents<T>()
 		{
 			return _gameObject.GetComponents<T>();
@@ -357,11 +351,6 @@ namespace UnityEngine
 		public void CancelInvoke()
 		{
 			Runtime.invokes.RemoveAll(i => i.owner == (object)this);
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			Runtime.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName);
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine)
@@ -441,7 +430,6 @@ namespace UnityEngine
 
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -634,7 +622,6 @@ namespace UnityEngine
 		{
 			var go = new GameObject(src.name);
 			go.tag = src.tag;
-			go.layer = src.layer;
 			go._active = src._active;
 			if (src.transform is RectTransform)
 				go.AddComponent<RectTransform>();
@@ -1253,10 +1240,7 @@ namespace UnityEngine
 
 	public enum KeyCode
 	{
-		None, Backspace, Tab, Return, Escape, Space,
-		Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow, DownArrow, RightArrow, LeftArrow, Mouse0, Mouse1
+		Escape, Space, Alpha1, Alpha2, Alpha3, D, Q, S, Z, Mouse0
 	}
 
 	public static class Input

@@ -10,11 +10,10 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 		public bool isTrigger;
-		public Vector2 offset;
 
 		internal virtual Shape2D WorldShape()
 		{
-			return Shape2D.FromBox(transform, offset.x, offset.y, 1f, 1f);
+			return Shape2D.FromBox(transform, 1f, 1f);
 		}
 	}
 
@@ -24,7 +23,7 @@ namespace UnityEngine
 
 		internal override Shape2D WorldShape()
 		{
-			return Shape2D.FromBox(transform, offset.x, offset.y, size.x, size.y);
+			return Shape2D.FromBox(transform, size.x, size.y);
 		}
 	}
 
@@ -34,35 +33,26 @@ namespace UnityEngine
 
 		internal override Shape2D WorldShape()
 		{
-			return Shape2D.FromCircle(transform, offset.x, offset.y, radius);
+			return Shape2D.FromCircle(transform, radius);
 		}
 	}
 
 	/// <summary>A polygon collider, treated as the box of its bounds (size).</summary>
-	public class PolygonCollider2D : Collider2D
+	public class PolygonCollider2D : BoxCollider2D
 	{
-		public Vector2 size = new Vector2(1f, 1f);
-
-		internal override Shape2D WorldShape()
-		{
-			return Shape2D.FromBox(transform, offset.x, offset.y, size.x, size.y);
-		}
 	}
 
 	/// <summary>What OnCollisionEnter2D/Stay2D receive: the other collider and its object.</summary>
 	public class Collision2D
 	{
 		Collider2D _collider;
-		Collider2D _otherCollider;
 
-		internal Collision2D(Collider2D collider, Collider2D otherCollider)
+		internal Collision2D(Collider2D collider)
 		{
 			_collider = collider;
-			_otherCollider = otherCollider;
 		}
 
 		public Collider2D collider { get { return _collider; } }
-		public Collider2D otherCollider { get { return _otherCollider; } }
 		public GameObject gameObject { get { return _collider.gameObject; } }
 		public Transform transform { get { return _collider.transform; } }
 	}
@@ -70,25 +60,17 @@ namespace UnityEngine
 	public struct RaycastHit2D
 	{
 		Collider2D _collider;
-		Vector2 _point;
 		float _distance;
 
-		internal RaycastHit2D(Collider2D collider, Vector2 point, float distance)
+		internal RaycastHit2D(Collider2D collider, float distance)
 		{
 			_collider = collider;
-			_point = point;
 			_distance = distance;
 		}
 
 		public Collider2D collider { get { return _collider; } }
 		public Transform transform { get { return _collider != null ? _collider.transform : null; } }
-		public Vector2 point { get { return _point; } }
 		public float distance { get { return _distance; } }
-
-		public static implicit operator bool(RaycastHit2D hit)
-		{
-			return hit._collider != null;
-		}
 	}
 
 	/// <summary>
@@ -162,7 +144,7 @@ namespace UnityEngine
 				if (c.WorldShape().Contains(px, py))
 				{
 					bestT = t;
-					best = new RaycastHit2D(c, new Vector2(px, py), t);
+					best = new RaycastHit2D(c, t);
 				}
 			}
 			return best;
@@ -190,7 +172,7 @@ namespace UnityEngine
 			{
 				float t;
 				if (c.WorldShape().Ray(origin.x, origin.y, dx, dy, distance, out t) && (t > 0f || queriesStartInColliders))
-					hits.Add(new RaycastHit2D(c, new Vector2(origin.x + dx * t, origin.y + dy * t), t));
+					hits.Add(new RaycastHit2D(c, t));
 			}
 			// Stable: equal distances keep the colliders' order.
 			return hits.OrderBy(h => h.distance).ToList();
@@ -279,9 +261,9 @@ namespace UnityEngine
 				{
 					string method = first ? "OnCollisionEnter2D" : "OnCollisionStay2D";
 					if (CanReceive(a, b))
-						a.gameObject.SendToScripts(method, new Collision2D(b, a));
+						a.gameObject.SendToScripts(method, new Collision2D(b));
 					if (CanReceive(b, a))
-						b.gameObject.SendToScripts(method, new Collision2D(a, b));
+						b.gameObject.SendToScripts(method, new Collision2D(a));
 				}
 			}
 		}
@@ -392,22 +374,18 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static Shape2D FromBox(Transform t, float ox, float oy, float width, float height)
+		public static Shape2D FromBox(Transform t, float width, float height)
 		{
 			float px, py, c, sn, sx, sy;
 			World(t, out px, out py, out c, out sn, out sx, out sy);
-			float cx = px + ox * sx * c - oy * sy * sn;
-			float cy = py + ox * sx * sn + oy * sy * c;
-			return Box(cx, cy, Math.Abs(width * sx), Math.Abs(height * sy), c, sn);
+			return Box(px, py, Math.Abs(width * sx), Math.Abs(height * sy), c, sn);
 		}
 
-		public static Shape2D FromCircle(Transform t, float ox, float oy, float radius)
+		public static Shape2D FromCircle(Transform t, float radius)
 		{
 			float px, py, c, sn, sx, sy;
 			World(t, out px, out py, out c, out sn, out sx, out sy);
-			float cx = px + ox * sx * c - oy * sy * sn;
-			float cy = py + ox * sx * sn + oy * sy * c;
-			return Circle(cx, cy, Math.Abs(radius) * Math.Max(Math.Abs(sx), Math.Abs(sy)));
+			return Circle(px, py, Math.Abs(radius) * Math.Max(Math.Abs(sx), Math.Abs(sy)));
 		}
 
 		// The transform's world position, z rotation (cos, sin) and scale in the plane, composed up

@@ -6,9 +6,6 @@ namespace UnityEngine
 	/// <summary>An image asset; art is blank here, so a sprite is only a named placeholder.</summary>
 	public class Sprite : Object
 	{
-		public Sprite()
-		{
-		}
 	}
 
 	public static class Screen
@@ -137,9 +134,6 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
-		public AudioClip()
-		{
-		}
 	}
 
 	/// <summary>Plays nothing: remembers each clip it was asked to play in played.</summary>

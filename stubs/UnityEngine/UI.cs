@@ -107,20 +107,10 @@ namespace UnityEngine.UI
 			{
 				if (value == m_IsOn)
 					return;
-				if (value)
-				{
-					m_IsOn = true;
-					if (m_Group != null)
-						m_Group.TurnOthersOff(this);
-					onValueChanged.Invoke(true);
-				}
-				else
-				{
-					if (m_Group != null && !m_Group.allowSwitchOff && !m_Group.AnyOtherOn(this))
-						return;
-					m_IsOn = false;
-					onValueChanged.Invoke(false);
-				}
+				m_IsOn = value;
+				if (value && m_Group != null)
+					m_Group.TurnOthersOff(this);
+				onValueChanged.Invoke(value);
 			}
 		}
 
@@ -139,8 +129,6 @@ namespace UnityEngine.UI
 	/// <summary>Keeps at most one of its toggles (those on active objects) on.</summary>
 	public class ToggleGroup : Behaviour
 	{
-		public bool allowSwitchOff;
-
 		List<Toggle> Members()
 		{
 			List<Toggle> members = new List<Toggle>();
@@ -157,26 +145,9 @@ namespace UnityEngine.UI
 			foreach (Toggle t in Members())
 			{
 				if (!ReferenceEquals(t, on) && t.isOn)
-				{
-					// Off without the group check: another one is on now.
-					bool allow = allowSwitchOff;
-					allowSwitchOff = true;
 					t.isOn = false;
-					allowSwitchOff = allow;
-				}
 			}
 		}
-
-		internal bool AnyOtherOn(Toggle toggle)
-		{
-			foreach (Toggle t in Members())
-			{
-				if (!ReferenceEquals(t, toggle) && t.isOn)
-					return true;
-			}
-			return false;
-		}
-
 	}
 
 	/// <summary>Setting value (kept in 0..1) calls onValueChanged when it changes.</summary>
