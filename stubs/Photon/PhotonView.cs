@@ -12,7 +12,6 @@ public class PunRPC : Attribute
 public enum PhotonTargets
 {
 	All,
-	Others,
 	AllBuffered,
 	AllViaServer,
 	AllBufferedViaServer
@@ -35,10 +34,8 @@ namespace Photon
 		public virtual void OnJoinedLobby() { }
 		public virtual void OnReceivedRoomListUpdate() { }
 		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
-		public virtual void OnCreatedRoom() { }
 		public virtual void OnJoinedRoom() { }
 		public virtual void OnLeftRoom() { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
 		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
 	}
 }
@@ -87,8 +84,8 @@ public class PhotonView : Photon.MonoBehaviour
 	}
 
 	// To the [PunRPC] methods of this object's scripts, also when it is inactive. All targets run
-	// here at once, the ViaServer ones a frame later, Others nowhere (there is no other client).
-	// The Buffered ones are also kept in the room for players who join it later.
+	// here at once, the ViaServer ones a frame later. The Buffered ones are also kept in the room for
+	// players who join it later.
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		if (this == null)
@@ -105,8 +102,6 @@ public class PhotonView : Photon.MonoBehaviour
 			PhotonNetwork.room.server.buffered.Add(new BufferedRpc(id, methodName, args));
 		switch (target)
 		{
-			case PhotonTargets.Others:
-				return;
 			case PhotonTargets.AllViaServer:
 			case PhotonTargets.AllBufferedViaServer:
 				PhotonNetwork.Answer(() => Receive(methodName, args));
