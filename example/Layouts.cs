@@ -6,8 +6,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 public static class Layouts {
-	// The match map is MapSize x MapSize around the origin (ScriptShare's path grid, the spawners).
-	public const int MapSize = 60;
+	// The match map is MapSize x MapSize around the origin (ScriptShare's path grid, the spawners);
+	// it covers SpawnWall's walls at -40 to 40.
+	public const int MapSize = 100;
 	// matchTypeNbrPlayer: battle 5, arena 20 (so the arena keeps 10 players), friends 2.
 	public static readonly byte[] MatchTypeNbrPlayer = { 5, 20, 2 };
 	// The number of bottles spawnEat lays out.
@@ -22,6 +23,10 @@ public static class Layouts {
 		UnityHost.RegisterPrefab ("eat", Bottle);
 		UnityHost.RegisterPrefab ("droppableItem", DroppableItem);
 		UnityHost.RegisterPrefab ("bomb", Bomb);
+		UnityHost.RegisterPrefab ("wall", () => Wall ("wall", Vector2.zero, new Vector2 (1, 6)));
+		// SpawnDecor's eight kinds of decor (it lays more of the third, fourth and eighth).
+		for (int i = 0; i < 8; i++)
+			UnityHost.RegisterPrefab ("decor" + i, () => SpriteObj ("decor", null));
 		UnityHost.RegisterPrefab ("explosion", () => Effect ("explosion", true));
 		UnityHost.RegisterPrefab ("explosionBottle", () => Effect ("explosionBottle", false));
 		UnityHost.RegisterPrefab ("dieEffect", () => Effect ("dieEffect", true));
@@ -136,7 +141,9 @@ public static class Layouts {
 		GameObject menu = Obj ("Menu");
 		menu.AddComponent<GUIAnimFREE> ();
 		Transform menuPlay = Obj ("menuPlay", menu.transform).transform;
-		Label ("value", Obj ("valueGold", menuPlay).transform, "0");
+		Transform valueGold = Obj ("valueGold", menuPlay).transform;
+		Label ("value", valueGold, "0");
+		Picture ("coin", valueGold).gameObject.AddComponent<Rotate> ();
 
 		Shop shop = MenuShop (menuPlay);
 		GameObject stats = MenuStats (menuPlay);
@@ -172,6 +179,11 @@ public static class Layouts {
 		field.onEndEdit.AddListener (nameField.SetPlayerName);
 
 		MenuNetwork (menu, loadingPage.transform, loading);
+
+		// The in-game log viewer: ReporterGUI hands OnGUI to the Reporter beside it.
+		GameObject reporter = Obj ("Reporter");
+		reporter.AddComponent<Reporter> ();
+		reporter.AddComponent<ReporterGUI> ();
 	}
 
 	static Shop MenuShop (Transform menuPlay) {
@@ -298,6 +310,10 @@ public static class Layouts {
 
 		Transform canvas = Obj ("Canvas").transform;
 		Text playerLeft = Label ("playerLeft", canvas);
+		Text fps = Label ("fps", canvas);
+		fps.gameObject.AddComponent<HUDFPS> ().t = fps;
+		Button title = Press ("title", canvas);
+		title.onClick.AddListener (title.gameObject.AddComponent<TitleTest> ().buttontest);
 		Transform board = Obj ("leaderboard", canvas, typeGame == 1).transform;
 		for (int i = 0; i < 6; i++)
 			Label ("row" + (i + 1), board);
@@ -363,6 +379,17 @@ public static class Layouts {
 		se.eatSpawnTransform = Prefab ("eat");
 		share.eatSpawnParent = spawnEat.transform;
 
+		SpawnDecor sd = Obj ("spawnDecor").AddComponent<SpawnDecor> ();
+		sd.mapSize = MapSize;
+		sd.decor = new Transform[8];
+		for (int i = 0; i < 8; i++)
+			sd.decor[i] = Prefab ("decor" + i);
+		sd.nbrMinDecor = 1;
+		sd.nbrMaxDecor = 3;
+		SpawnWall sw = Obj ("spawnWall").AddComponent<SpawnWall> ();
+		sw.wallSpawnTransform = Prefab ("wall");
+		sw.nbr = 5;
+
 		Obj ("projectiles");
 
 		Wall ("wall1", new Vector2 (-8, 5), new Vector2 (1, 6));
@@ -375,7 +402,7 @@ public static class Layouts {
 		cactus.AddComponent<Cactus> ().frameRateNbrMax = 20;
 	}
 
-	static void Wall (string name, Vector2 position, Vector2 size) {
+	static GameObject Wall (string name, Vector2 position, Vector2 size) {
 		GameObject wall = SpriteObj (name, null);
 		wall.tag = "wall";
 		wall.transform.position = position;
@@ -383,6 +410,7 @@ public static class Layouts {
 		// ScriptShare gives each wall a PerformanceObject, which switches a polygon (else circle) collider.
 		wall.AddComponent<PolygonCollider2D> ();
 		wall.AddComponent<Wall> ();
+		return wall;
 	}
 
 	static void MatchPanelEnd (Transform canvas) {

@@ -475,7 +475,7 @@ public class ScriptShare : Photon.PunBehaviour
     /*checkRaycast*/
     public bool isInCollider(Vector2 position)
     {
-        Ray ray = Camera.main.ScreenPointToRay(position);     //Creating ray with screen point 
+        Ray ray = new Ray(position, Vector3.forward);
         if (Physics2D.GetRayIntersection(ray, Mathf.Infinity).collider != null)
         {
             return true;

@@ -50,10 +50,9 @@ public class MatchEndTests
 	[InlineData(0.01f, "100.00 FPS", 2)]
 	public void FpsCounterShowsTheRateInItsColour(float frame, string text, int colour)
 	{
-		Game.New();
-		Text t = new GameObject("fps").AddComponent<Text>();
-		t.gameObject.AddComponent<HUDFPS>().t = t;
-		UnityHost.Run(0.6f, frame);
+		Game.Match(1);
+		Text t = Play.UI("fps").GetComponent<Text>();
+		UnityHost.Run(1.2f, frame);
 		Assert.Equal(text, t.text);
 		Assert.Equal(new[] { Color.red, Color.yellow, Color.green }[colour], t.color);
 	}
@@ -90,9 +89,8 @@ public class MatchEndTests
 	[Fact]
 	public void TitleTestShowsAFloatingHello()
 	{
-		Game.New();
-		new GameObject("HUDText").AddComponent<bl_HUDText>();
-		new GameObject("title").AddComponent<TitleTest>().buttontest();
+		Game.Match(1);
+		Play.UI("title").GetComponent<Button>().onClick.Invoke();
 		Assert.Equal("hello", Play.LastText().Text);
 		Assert.InRange(Play.LastText().Size, 10, 12);
 	}
@@ -248,9 +246,8 @@ public class MatchEndTests
 	public void ReporterGuiHandsOnGuiToTheReporter()
 	{
 		Game.New();
-		GameObject g = new GameObject("log");
-		Reporter r = g.AddComponent<Reporter>();
-		g.AddComponent<ReporterGUI>();
+		SceneManager.LoadScene("menu");
+		Reporter r = Object.FindObjectOfType<Reporter>();
 		UnityHost.Step();
 		Assert.Equal(1, r.drawCount);
 	}
@@ -259,7 +256,8 @@ public class MatchEndTests
 	public void RotateSpinsAHundredDegreesASecond()
 	{
 		Game.New();
-		Rotate r = new GameObject("r").AddComponent<Rotate>();
+		SceneManager.LoadScene("menu");
+		Rotate r = Object.FindObjectOfType<Rotate>();
 		UnityHost.Run(0.5f);
 		Assert.Equal(50, r.transform.eulerAngles.y, 1);
 	}

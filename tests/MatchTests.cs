@@ -59,8 +59,8 @@ public class MatchTests
 		Assert.Equal(Game.Kept.GetComponent<ContainSprites>().spriteList0[0], s.playerTr.Find("mesh").GetComponent<SpriteRenderer>().sprite);
 		Assert.True(Play.UI("Joystick").gameObject.activeSelf);
 		Assert.NotNull(GameObject.Find("wall1").GetComponent<PerformanceObject>());
-		Assert.NotEmpty(Pathfinding.FindPath(s.grid, new Point(30, 30), new Point(20, 35))); // beside wall1
-		Assert.Empty(Pathfinding.FindPath(s.grid, new Point(30, 30), new Point(22, 35))); // on it
+		Assert.NotEmpty(Pathfinding.FindPath(s.grid, new Point(50, 50), new Point(40, 55))); // beside wall1
+		Assert.Empty(Pathfinding.FindPath(s.grid, new Point(50, 50), new Point(42, 55))); // on it
 		Assert.Contains("Player in game", SA.Analytics.Google.Manager.Client.hits);
 		Assert.Equal(0, s.stat.nbrGamePlay);
 	}
@@ -106,23 +106,18 @@ public class MatchTests
 	[Fact]
 	public void DecorAvoidsCollidersAndWallsAreLaid()
 	{
-		Play.Start(1);
-		Transform rock = new GameObject("rock").transform;
-		SpawnWall w = new GameObject("walls").AddComponent<SpawnWall>();
-		w.wallSpawnTransform = rock;
-		w.nbr = 3;
-		UnityHost.Step();
+		MyNetworkManager net = Game.Menu();
 		BoxCollider2D block = new GameObject("block").AddComponent<BoxCollider2D>();
-		block.size = new Vector2(60, 60);
-		block.transform.position = new Vector3(-30, 0, 0); // the map's left half
-		SpawnDecor d = new GameObject("decor").AddComponent<SpawnDecor>();
-		d.mapSize = 60;
-		d.decor = new[] { rock };
-		d.nbrMinDecor = d.nbrMaxDecor = 5;
-		UnityHost.Step();
-		Assert.Equal(3, w.transform.childCount);
-		Assert.Equal(5, d.transform.childCount);
-		Assert.All(d.transform.Cast<Transform>(), t => Assert.True(t.position.x >= 1));
+		block.size = new Vector2(100, 100);
+		block.transform.position = new Vector3(-50, 0, 0); // the map's left half
+		Object.DontDestroyOnLoad(block.gameObject);
+		net.Connect(1);
+		Game.Until(() => GameObject.Find("spawnWall") != null && GameObject.Find("spawnWall").transform.childCount > 0, 20);
+		Transform walls = GameObject.Find("spawnWall").transform, decor = GameObject.Find("spawnDecor").transform;
+		Assert.Equal(walls.GetComponent<SpawnWall>().nbr, walls.childCount);
+		Assert.InRange(decor.childCount, 13, 26); // 1 or 2 of each of 8 kinds, 4x the third, 2x the fourth and eighth
+		Assert.All(walls.Cast<Transform>(), t => Assert.True(t.position.x >= 0));
+		Assert.All(decor.Cast<Transform>(), t => Assert.True(t.position.x >= 1));
 	}
 
 	[Fact]
@@ -202,7 +197,7 @@ public class MatchTests
 		ScriptShare s = Play.Start(1);
 		PlayerAction me = s.Me();
 		Play.Only();
-		me.transform.position = new Vector3(-25, 25, 0);
+		me.transform.position = new Vector3(-25, -35, 0);
 		Play.Carry(me, 1);
 		Transform b = me.transform.Find("EatBullets").GetComponentInChildren<Eat>().transform;
 		me.buttonShoot.onClick.Invoke();
