@@ -148,13 +148,19 @@ public static class Layouts {
 		Shop shop = MenuShop (menuPlay);
 		GameObject stats = MenuStats (menuPlay);
 		MenuTopBar (menuPlay);
-		MenuQuest (menuPlay);
+		MenuQuest (menuPlay, shop);
+		Button shopButton = Press ("shopButton", menuPlay);
+		Button statsButton = Press ("statsButton", menuPlay);
 
+		// playButton: the arena, battleButton: the battle; the settings panel swaps with playButton.
 		Transform playBanner = Obj ("playBanner", menuPlay).transform;
-		Press ("playButton", playBanner);
+		Button play = Press ("playButton", playBanner);
+		Button battle = Press ("battleButton", playBanner);
+		Button settingsButton = Press ("settingsButton", playBanner);
 		Transform settings = Obj ("settings", playBanner, false).transform;
 		Scrollbar sounds = Obj ("sounds", settings).AddComponent<Scrollbar> ();
 		Label ("valueSound", settings, "sound : 0%");
+		Button exitApp = Press ("exit", settings);
 
 		Transform purchase = Obj ("Purchase", menuPlay, false).transform;
 		Transform purchaseBack = Obj ("loadingBack", Obj ("loadingPurchase", purchase).transform).transform;
@@ -168,6 +174,10 @@ public static class Layouts {
 		gestion.stat = stats;
 		SettingsInGame settingsInGame = ui.AddComponent<SettingsInGame> ();
 		sounds.onValueChanged.AddListener (settingsInGame.changeVolume);
+		shopButton.onClick.AddListener (gestion.buttonShopClick);
+		statsButton.onClick.AddListener (gestion.hideShowMenuStats);
+		settingsButton.onClick.AddListener (settingsInGame.activeUnactiveSettings);
+		exitApp.onClick.AddListener (settingsInGame.exitApp);
 
 		// pseudoChoose: shown by PlayerInfo.menuAction when the account has no pseudo yet
 		GameObject pseudoChoose = Obj ("pseudoChoose", menu.transform, false);
@@ -178,7 +188,9 @@ public static class Layouts {
 		nameField.loadingEnsemble = loadingBack;
 		field.onEndEdit.AddListener (nameField.SetPlayerName);
 
-		MenuNetwork (menu, loadingPage.transform, loading);
+		MyNetworkManager nm = MenuNetwork (menu, loadingPage.transform, loading);
+		play.onClick.AddListener (() => nm.Connect (1));
+		battle.onClick.AddListener (() => nm.Connect (0));
 
 		// The in-game log viewer: ReporterGUI hands OnGUI to the Reporter beside it.
 		GameObject reporter = Obj ("Reporter");
@@ -241,7 +253,7 @@ public static class Layouts {
 		Label ("value", Obj ("rank", topBar).transform);
 	}
 
-	static void MenuQuest (Transform menuPlay) {
+	static void MenuQuest (Transform menuPlay, Shop shop) {
 		GameObject quest = Obj ("quest", Obj ("panelQuest", menuPlay).transform);
 		GameObject panel = Obj ("Panel", quest.transform, false);
 		panel.AddComponent<GUIAnimFREE> ();
@@ -249,14 +261,14 @@ public static class Layouts {
 		Label ("titre", quest.transform);
 		Label ("value", quest.transform);
 		Label ("value", Obj ("gold", quest.transform).transform);
-		SpriteObj ("chest", quest.transform, false);
+		Press ("chest", quest.transform, false).onClick.AddListener (shop.getReward);
 		QuestObject qo = quest.AddComponent<QuestObject> ();
 		qo.source = quest.AddComponent<AudioSource> ();
 		qo.questButtonPaper = new AudioClip ();
 	}
 
 	// The network manager (MyNetworkManager, disabled until PlayerInfo.menuAction) with its panels.
-	static void MenuNetwork (GameObject controlPanel, Transform loadingPage, Text loading) {
+	static MyNetworkManager MenuNetwork (GameObject controlPanel, Transform loadingPage, Text loading) {
 		GameObject lobby = Obj ("panelBattleLobby", null, false);
 		lobby.AddComponent<GUIAnimFREE> ();
 		lobby.AddComponent<BoxCollider2D> ().size = new Vector2 (20, 20);
@@ -293,6 +305,7 @@ public static class Layouts {
 		exit.onClick.AddListener (nm.Cancel);
 		foreach (Toggle t in toggles)
 			t.onValueChanged.AddListener (on => nm.activeUnactivePlayButton ());
+		return nm;
 	}
 
 	// ---------------------------------------------------------------- match

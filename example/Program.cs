@@ -80,7 +80,7 @@ public static class Program {
 
 		// Play
 		Say (battle ? "Pressing Play: battle (last man standing)" : "Pressing Play: arena");
-		network.Connect (battle ? 0 : 1);
+		Press (battle ? "battleButton" : "playButton");
 		Wait ("a room", () => PhotonNetwork.room != null, 10);
 		Say ("Joined room \"" + PhotonNetwork.room.name + "\" (" + PhotonNetwork.room.playerCount + "/" + PhotonNetwork.room.maxPlayers + " players)");
 		string matchScene = battle ? "last man standing" : "ffa";
@@ -100,8 +100,9 @@ public static class Program {
 		MyNetworkManager network2 = playFab.myNetworkManager.GetComponent<MyNetworkManager> ();
 		Wait ("the lobby", () => InLobby (network2), 10);
 		ShowMenu ();
-		Say ("Quitting");
-		Application.Quit ();
+		Say ("Quitting: pressing Settings, then Exit");
+		Press ("settingsButton");
+		Press ("settings/exit");
 		UnityHost.Step (Dt);
 		if (!UnityHost.QuitRequested)
 			throw new TimeoutException ("Application.Quit was not taken");
@@ -256,6 +257,11 @@ public static class Program {
 	static int Percent (Text text) {
 		int p;
 		return int.TryParse (text.text.TrimEnd ('%'), out p) ? p : -1;
+	}
+
+	// Presses a button below the menu's playBanner.
+	static void Press (string path) {
+		Find ("Menu").transform.Find ("menuPlay/playBanner/" + path).GetComponent<Button> ().onClick.Invoke ();
 	}
 
 	static string TextOf (Transform parent, string child) {

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -47,10 +48,16 @@ public static class Game
 	// From the menu into a match: 1 arena ("ffa"), 0 battle ("last man standing").
 	public static ScriptShare Match(int type)
 	{
-		MyNetworkManager network = Menu();
-		network.Connect(type);
+		Menu();
+		Press(type == 1 ? "playBanner/playButton" : "playBanner/battleButton");
 		string scene = type == 1 ? "ffa" : "last man standing";
 		Until(() => SceneManager.GetActiveScene().name == scene && GameObject.Find("script").GetComponent<ScriptShare>().playerTr != null, 20);
 		return GameObject.Find("script").GetComponent<ScriptShare>();
+	}
+
+	// Presses a button of the menu, by its path below menuPlay.
+	public static void Press(string path)
+	{
+		GameObject.Find("Menu").transform.Find("menuPlay/" + path).GetComponent<Button>().onClick.Invoke();
 	}
 }

@@ -71,7 +71,8 @@ public class MatchEndTests
 	[Fact]
 	public void BattleLivesPanelShowsLivesLostAndALeaver()
 	{
-		Game.Menu().Connect(0);
+		Game.Menu();
+		Game.Press("playBanner/battleButton");
 		Game.Until(() => PhotonNetwork.room != null);
 		PhotonServer.JoinRemotePlayer("ann ");
 		ScriptShare s = null;

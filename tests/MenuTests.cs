@@ -45,7 +45,10 @@ public class MenuTests
 
 	static Transform Lobby(MyNetworkManager net, int type)
 	{
-		net.Connect(type);
+		if (type == 0)
+			Game.Press("playBanner/battleButton");
+		else
+			net.Connect(type); // friends: no button of the game calls it
 		Game.Until(() => net.panelBattleLobby.activeSelf && net.playerCount == 1);
 		return net.panelBattleLobby.transform;
 	}
@@ -159,7 +162,7 @@ public class MenuTests
 	{
 		MyNetworkManager net = Game.Menu();
 		Fading fade = GameObject.Find("Main Camera").GetComponent<Fading>();
-		net.Connect(1);
+		Game.Press("playBanner/playButton");
 		Assert.Equal("Joining game...", net.messageJoiningRoom.text);
 		Assert.False(net.controlPanel.GetComponent<GUIAnimFREE>().movedIn);
 		Game.Until(() => PhotonNetwork.room != null);
@@ -172,10 +175,10 @@ public class MenuTests
 	[Fact]
 	public void ConnectJoinsAnOpenRoomOfItsType()
 	{
-		MyNetworkManager net = Game.Menu();
+		Game.Menu();
 		PhotonServer.AddRoom("battle", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 0 } }, 5, 1);
 		PhotonServer.AddRoom("arena", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 1 } }, 20, 3);
-		net.Connect(1);
+		Game.Press("playBanner/playButton");
 		Game.Until(() => PhotonNetwork.room != null);
 		Assert.Equal("arena", PhotonNetwork.room.name);
 		Assert.Equal(4, PhotonNetwork.room.playerCount);
@@ -236,7 +239,7 @@ public class MenuTests
 	static Shop OpenShop()
 	{
 		Game.Menu();
-		GameObject.Find("menuUI").GetComponent<GestionMenuUI>().buttonShopClick();
+		Game.Press("shopButton");
 		UnityHost.Step();
 		return Game.Info.shop;
 	}
@@ -358,7 +361,7 @@ public class MenuTests
 		Game.Until(() => GameObject.Find("myNetworkManager").GetComponent<MyNetworkManager>().enabled);
 		Assert.True(panel.Find("chest").gameObject.activeSelf);
 		Assert.False(panel.Find("value").gameObject.activeSelf);
-		Game.Info.shop.getReward();
+		panel.Find("chest").GetComponent<Button>().onClick.Invoke();
 		Settle();
 		Assert.Equal(100 + q.reward, Game.Info.gold);
 		Assert.False(panel.gameObject.activeSelf);
@@ -386,18 +389,18 @@ public class MenuTests
 	{
 		Game.Menu();
 		Transform banner = MenuPlay.Find("playBanner");
-		SettingsInGame settings = GameObject.Find("menuUI").GetComponent<SettingsInGame>();
-		settings.activeUnactiveSettings();
+		Button settings = banner.Find("settingsButton").GetComponent<Button>();
+		settings.onClick.Invoke();
 		Assert.True(banner.Find("settings").gameObject.activeSelf);
 		Assert.False(banner.Find("playButton").gameObject.activeSelf);
 		banner.Find("settings/sounds").GetComponent<Scrollbar>().value = 0.5f;
 		Assert.Equal(0.5f, AudioListener.volume);
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("volume"));
 		Assert.Equal("sound : 50%", Txt(banner, "settings/valueSound"));
-		settings.activeUnactiveSettings();
-		Assert.True(banner.Find("playButton").gameObject.activeSelf);
-		settings.exitApp();
+		banner.Find("settings/exit").GetComponent<Button>().onClick.Invoke();
 		Assert.True(UnityHost.QuitRequested);
+		settings.onClick.Invoke();
+		Assert.True(banner.Find("playButton").gameObject.activeSelf);
 	}
 
 	// Job 9
@@ -406,8 +409,8 @@ public class MenuTests
 	{
 		MyNetworkManager net = Game.Menu();
 		GestionMenuUI ui = GameObject.Find("menuUI").GetComponent<GestionMenuUI>();
-		ui.buttonShopClick();
-		ui.hideShowMenuStats();
+		Game.Press("shopButton");
+		Game.Press("statsButton");
 		Assert.False(ui.shop.GetComponent<GUIAnimFREE>().movedIn);
 		Assert.True(ui.stat.activeSelf && ui.stat.GetComponent<GUIAnimFREE>().movedIn);
 		QuestObject quest = MenuPlay.Find("panelQuest/quest").GetComponent<QuestObject>();
