@@ -59,7 +59,7 @@ public class MenuTests
 		net.photonView.RPC(rpc, PhotonTargets.All, true, name, "Sheriff");
 	}
 
-	// Job 1
+	// Start and sign-in
 	[Fact]
 	public void NewAccountGetsDefaultsAndPseudoPanel()
 	{
@@ -93,7 +93,7 @@ public class MenuTests
 		Assert.False(Game.Kept.GetComponent<PlayFabManager>().pseudoChoose.activeSelf);
 	}
 
-	// Job 2
+	// Pseudo
 	[Fact]
 	public void PseudoTypedIsSavedAndSent()
 	{
@@ -119,7 +119,7 @@ public class MenuTests
 		Assert.Equal("", UserData()["pseudo"].Value);
 	}
 
-	// Job 3
+	// Lobby
 	[Fact]
 	public void LobbyShowsFailureOfflineAndReconnects()
 	{
@@ -139,7 +139,7 @@ public class MenuTests
 		Assert.True(control.movedIn);
 	}
 
-	// Job 4, and Fading: the arena loads only once the fade's speed * 3 seconds are over.
+	// Matchmaking, and Fading: the arena loads only once the fade's speed * 3 seconds are over.
 	[Fact]
 	public void ArenaFadesOutThenLoadsFfa()
 	{
@@ -236,7 +236,7 @@ public class MenuTests
 		Assert.True(net.controlPanel.GetComponent<GUIAnimFREE>().movedIn);
 	}
 
-	// Job 5
+	// Shop
 	static Shop OpenShop()
 	{
 		Game.Menu();
@@ -312,7 +312,7 @@ public class MenuTests
 		Assert.Equal(new[] { "i1", "i5", "i3", "i2", "i4", "i0" }, System.Array.ConvertAll(Game.Info._shopItem, s => s.itemId));
 	}
 
-	// Job 6: statistics sent, then loaded again into the stats panel's 5 rows, the leaderboard and the top bar.
+	// Stats and leaderboard: statistics sent, then loaded again into the stats panel's 5 rows, the leaderboard and the top bar.
 	[Fact]
 	public void StatsFillPanelLeaderboardAndRank()
 	{
@@ -346,7 +346,7 @@ public class MenuTests
 		Assert.Equal(3040, s.calculLeaderScore());
 	}
 
-	// Job 7
+	// Quests
 	[Fact]
 	public void QuestShownThenFinishedThenRewarded()
 	{
@@ -383,7 +383,7 @@ public class MenuTests
 			Assert.Equal(after, PlayerPrefs.GetInt("questValue"));
 	}
 
-	// Job 8
+	// Settings
 	[Fact]
 	public void SettingsSaveVolumeAndSwapWithPlay()
 	{
@@ -404,7 +404,7 @@ public class MenuTests
 		Assert.True(banner.Find("playButton").gameObject.activeSelf);
 	}
 
-	// Job 9
+	// Menu panels
 	[Fact]
 	public void MenuPanelsSwapAndFriendsSubmitShows()
 	{
