@@ -108,12 +108,12 @@ public class MatchTests
 	[Fact]
 	public void DecorAvoidsCollidersAndWallsAreLaid()
 	{
-		MyNetworkManager net = Game.Menu();
+		Game.Menu();
 		BoxCollider2D block = new GameObject("block").AddComponent<BoxCollider2D>();
 		block.size = new Vector2(100, 100);
 		block.transform.position = new Vector3(-50, 0, 0); // the map's left half
 		Object.DontDestroyOnLoad(block.gameObject);
-		net.Connect(1);
+		Game.Press("playBanner/playButton");
 		Game.Until(() => GameObject.Find("spawnWall") != null && GameObject.Find("spawnWall").transform.childCount > 0, 20);
 		Transform walls = GameObject.Find("spawnWall").transform, decor = GameObject.Find("spawnDecor").transform;
 		Assert.Equal(walls.GetComponent<SpawnWall>().nbr, walls.childCount);

@@ -194,7 +194,7 @@ public class MenuTests
 		PhotonServer.AddRoom("battle", new ExitGames.Client.Photon.Hashtable { { "typeMatch", 0 } }, 5, 4);
 		foreach (string n in new[] { "ann", "kid", "lou", "joe" })
 			PhotonServer.BufferRpc("battle", net.photonView.viewID, "UpdatePlayerCount", true, n, "Sheriff");
-		net.Connect(0);
+		Game.Press("playBanner/battleButton");
 		Game.Until(() => net.playerCount == 5);
 		Transform slots = net.panelBattleLobby.transform.Find("panelPlayer");
 		string Rows() { string r = ""; foreach (Transform t in slots) r += t.Find("waiting").gameObject.activeSelf ? "- " : Txt(t, "playerName") + " "; return r; }
