@@ -11,7 +11,8 @@ public class BulletEffectOnPanel : MonoBehaviour {
 	{
 		//point of touch
 		Vector3 point = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		// With a mouse z of 0, the bullet lands at the camera's z.
+		// The mouse z of 0 gives the camera's z: the bullet is put on the panel's plane instead.
+		point.z = transform.position.z;
 		Transform bullet = Instantiate(bulletPrefab, point, Quaternion.identity) as Transform;
 		bullet.parent = this.transform;
 		bullet.name="bullet";

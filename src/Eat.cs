@@ -154,13 +154,14 @@ public class Eat : Photon.MonoBehaviour {
 		// The target is far away on purpose; destroyOnTime ends the flight after 0.7 s.
 		finalPositionOnShoot = (Vector2)owner.position + dir*100;
 		owner.GetComponent<PlayerAction>().source.PlayOneShot(shootSound);
+		CancelInvoke();
 		Invoke("destroyOnTime",0.7f);
 	}
 
 	void destroyOnTime()
 	{
 		if(PhotonNetwork.isMasterClient || photonView.isMine)
-			destroyPooling();
+			photonView.RPC("destroyPooling",PhotonTargets.AllViaServer);
 	}
 
 	Vector2 dir;

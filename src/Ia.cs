@@ -194,7 +194,7 @@ public class Ia : Photon.PunBehaviour {
 
 
 			// Anything tagged "item" counts whether or not it has an Eat component.
-			if(list.tag=="item" || ( list.GetComponent<Eat>() && list.GetComponent<Eat>().isEatable)){
+			if((list.tag=="item" || ( list.GetComponent<Eat>() && list.GetComponent<Eat>().isEatable)) && !targetToEvite.Contains(list)){
 
 
 

@@ -171,6 +171,10 @@ public class ScriptShare : Photon.PunBehaviour
     {
         print("i concede");
         cancelMenuExit();
+        if (GameObject.Find("Canvas").transform.Find("panelend").gameObject.activeSelf)
+        {
+            return;
+        }
         photonView.RPC("majPlayer", PhotonTargets.AllViaServer, nbrPlayer - 1, true, false);
         photonView.RPC("majPlayerInfoMenu", PhotonTargets.AllViaServer, playerTr.GetComponent<PlayerAction>().playerName, 0, true, false);
         CancelInvoke();
@@ -178,7 +182,7 @@ public class ScriptShare : Photon.PunBehaviour
         StartCoroutine(panelEnd());
         SA.Analytics.Google.Manager.Client.SendScreenHit("Concede");
         GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").GetComponent<Text>().text = "Concede";
-        GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = nbrPlayer + "rd";
+        GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = nbrPlayer + placeSuffix(nbrPlayer);
         GameObject.Find("Canvas").transform.Find("panelend").gameObject.SetActive(true);
 
         GameObject.Find("Canvas").transform.Find("Button Shoot back android").gameObject.SetActive(false);
@@ -191,6 +195,11 @@ public class ScriptShare : Photon.PunBehaviour
 
         Cursor.visible = true;
     }
+    string placeSuffix(int place)
+    {
+        return place == 1 ? "st" : place == 2 ? "nd" : place == 3 ? "rd" : "th";
+    }
+
     [PunRPC]
     public void majPlayerInfo(int viewId)
     {
@@ -421,7 +430,7 @@ public class ScriptShare : Photon.PunBehaviour
     void testVictory()
     {
         Transform parent = GameObject.Find("spawnPlayer").transform;
-        if ((nbrPlayer <= 1 || parent.childCount <= 1) && !this.gameover || draw == true)
+        if ((nbrPlayer <= 1 || parent.childCount <= 1 || draw == true) && !this.gameover)
         {
             nbrPlayer = 1;
             GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = nbrPlayer + "st !";
@@ -463,7 +472,7 @@ public class ScriptShare : Photon.PunBehaviour
             print("GAMEOVERHERE");
             GameObject.Find("Canvas").transform.Find("panelend").gameObject.SetActive(true);
             GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").GetComponent<Text>().text = "Defeat...";
-            GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = (nbrPlayer + 1) + "rd";
+            GameObject.Find("Canvas").transform.Find("panelend").Find("victoryDefeat").Find("place").GetComponent<Text>().text = (nbrPlayer + 1) + placeSuffix(nbrPlayer + 1);
             calcRankAndCoin();
             StartCoroutine(panelEnd());
         }

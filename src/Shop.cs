@@ -49,7 +49,7 @@ public class Shop : MonoBehaviour {
         Text pourcentage = purchasePanel.Find("loadingPurchase").Find("loadingBack").Find("pourcentage").GetComponent<Text>();
 
         float t = 0;
-        float tt = 0;
+        float tt = 2;
         float cc = 2 + Time.time;
         while (t < cc) {
             yield return new WaitForSeconds(0.01f);

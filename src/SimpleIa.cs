@@ -14,7 +14,7 @@ public class SimpleIa : MonoBehaviour
     {
         eatBullets = transform.Find("EatBullets");
         head = this.gameObject.transform.Find("head").transform;
-        step = Time.deltaTime * 1.5f;
+        step = 1.5f;
         InvokeRepeating("doIa", 0.1f, Random.Range(0.7f, 1.6f));
         listEat = GameObject.Find("spawnEat").transform;
     }
@@ -73,7 +73,7 @@ public class SimpleIa : MonoBehaviour
     {
         if (target != null && target.gameObject.activeSelf)
         {
-            transform.position = Vector3.MoveTowards(transform.position, target.position, step);
+            transform.position = Vector3.MoveTowards(transform.position, target.position, step * Time.deltaTime);
             Vector2 dirr = (transform.position - target.transform.position).normalized * -1;
             if (dirr != Vector2.zero)
             {

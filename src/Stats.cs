@@ -75,7 +75,7 @@ public class Stats : MonoBehaviour {
 		if (nbrKill == 0 || nbrDeath == 0)
 			pourcentageVictoire = 0;
 		else
-			pourcentageVictoire = (nbrKill / nbrDeath) * 100;
+			pourcentageVictoire = (nbrKill * 100) / nbrDeath;
 		return rank * 1000 + point + pourcentageVictoire;
 	}
 

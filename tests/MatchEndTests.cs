@@ -133,11 +133,11 @@ public class MatchEndTests
 
 	[Theory]
 	[InlineData(4, false, 5, 195, "Victory ! 1st !", 50, 5, 200)] // rank 5 keeps at most 200 points
-	[InlineData(3, false, 2, 195, "Defeat... 2rd", 25, 3, 5)] // rank up past 200
+	[InlineData(3, false, 2, 195, "Defeat... 2nd", 25, 3, 5)] // rank up past 200
 	[InlineData(2, false, 1, 0, "Defeat... 3rd", 20, 1, 5)]
-	[InlineData(1, false, 2, 3, "Defeat... 4rd", 15, 1, 198)] // rank down below 0
-	[InlineData(0, false, 1, 5, "Defeat... 5rd", 10, 1, 0)] // rank 1 keeps at least 0
-	[InlineData(0, true, 3, 50, "Concede 5rd", 0, 3, 40)]
+	[InlineData(1, false, 2, 3, "Defeat... 4th", 15, 1, 198)] // rank down below 0
+	[InlineData(0, false, 1, 5, "Defeat... 5th", 10, 1, 0)] // rank 1 keeps at least 0
+	[InlineData(0, true, 3, 50, "Concede 5th", 0, 3, 40)]
 	public void MatchEndPaysCoinsAndPoints(int knockedOut, bool concede, int rank, int point, string result, int coins, int newRank, int newPoint)
 	{
 		ScriptShare s = Play.Start(0);
@@ -172,6 +172,7 @@ public class MatchEndTests
 	public void DefeatIsPaidOnceThoughOthersGoOutLater()
 	{
 		ScriptShare s = Play.Start(0);
+		s.stat.point = 100;
 		s.Me().nbrLife = 1;
 		Play.Hit(s.Me(), 100);
 		UnityHost.Run(0.2f);
@@ -179,11 +180,15 @@ public class MatchEndTests
 		List<PlayerAction> ias = Play.Ias();
 		KnockOut(ias.Take(2));
 		Play.Run(0.4f);
-		Assert.Equal("5rd", Play.Text("panelend/victoryDefeat/place"));
+		Assert.True(Row(ias[0].playerName).Find("imageDeath").gameObject.activeSelf); // marked at the next elimination
+		KnockOut(ias.Skip(2)); // the last two go out too: a draw
+		Play.Run(3.2f);
+		Application.Quit(); // no concede once the match has ended
+		Assert.Equal("Defeat... 5th", Play.Text("panelend/victoryDefeat") + " " + Play.Text("panelend/victoryDefeat/place"));
 		Assert.Equal(10, s.coinWin);
 		Assert.Equal(gold, Game.Info.gold);
-		Assert.Equal(0, s.stat.point);
-		Assert.True(Row(ias[0].playerName).Find("imageDeath").gameObject.activeSelf); // marked at the next elimination
+		Assert.Equal(90, s.stat.point);
+		Assert.Equal(0, s.stat.nbrGameWin);
 	}
 
 	[Fact]

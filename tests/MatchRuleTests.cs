@@ -255,6 +255,21 @@ public class MatchRuleTests
 	}
 
 	[Fact]
+	public void IaStuckOnABottleTurnsToAnother()
+	{
+		Play.Start(1);
+		PlayerAction ia = Play.Only(new Vector3(-20, 20, 0))[0];
+		Eat stuckOn = Play.Bottles().First();
+		stuckOn.transform.position = ia.transform.position + new Vector3(0, -0.5f, 0);
+		Play.Bottles().Skip(1).First().transform.position = ia.transform.position + new Vector3(0, 3, 0);
+		Play.Decide(ia);
+		Assert.Equal(stuckOn.transform, ia.GetComponent<Ia>().eatTarget);
+		Play.Decide(ia); // not moved since the last decision
+		Assert.NotNull(ia.GetComponent<Ia>().eatTarget);
+		Assert.NotSame(stuckOn.transform, ia.GetComponent<Ia>().eatTarget);
+	}
+
+	[Fact]
 	public void IaDrinksAPotionWhenHurtAndDropsItsBomb()
 	{
 		Play.Start(1);
@@ -280,9 +295,10 @@ public class MatchRuleTests
 		Eat near = Play.Bottles().First();
 		near.transform.position = new Vector3(-38, 40, 0);
 		SimpleIa ia = bot.gameObject.AddComponent<SimpleIa>();
-		UnityHost.Run(0.2f);
+		UnityHost.Step(0.01f); // a short first frame
+		UnityHost.Run(0.5f, 0.05f);
 		Assert.Equal(near.transform, ia.target);
-		Assert.True(bot.transform.position.x > -40);
+		Assert.Equal(-39.4f, bot.transform.position.x, 1); // 1.5 a second, whatever the first frame
 		Assert.Empty(UnityHost.Errors);
 	}
 }

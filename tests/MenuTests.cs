@@ -337,13 +337,15 @@ public class MenuTests
 		Assert.Equal("25% to next rank", Txt(MenuPlay, "topBar/panelLeft/loadingBack/value"));
 	}
 
-	[Fact]
-	public void LeaderScoreHasNoKillRatioWithoutDeaths()
+	[Theory]
+	[InlineData(5, 0, 3040)] // no kill ratio without deaths
+	[InlineData(3, 4, 3115)] // 3 kills for 4 deaths: 75 %
+	public void LeaderScoreAddsTheKillRatioInPercent(int kills, int deaths, int score)
 	{
 		Game.New();
 		Stats s = new GameObject("s").AddComponent<Stats>();
-		s.rank = 3; s.point = 40; s.nbrKill = 5; s.nbrDeath = 0;
-		Assert.Equal(3040, s.calculLeaderScore());
+		s.rank = 3; s.point = 40; s.nbrKill = kills; s.nbrDeath = deaths;
+		Assert.Equal(score, s.calculLeaderScore());
 	}
 
 	// Quests
