@@ -15,12 +15,12 @@ public class GestionMenuUI : MonoBehaviour {
     /// <summary>
     /// Plays the slide-out animation, then deactivates the panel half a second later.
     /// </summary>
-    private IEnumerator unactiveMe(GameObject gg, bool playAnim){
+    private IEnumerator unactiveMe(GameObject panel, bool playAnim){
         if(playAnim)
-            gg.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
+            panel.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
         
         yield return new WaitForSeconds(0.5f);
-        gg.SetActive(false);
+        panel.SetActive(false);
     }
 
     public void buttonShopClick(){

@@ -55,11 +55,11 @@ public class Ia : Photon.PunBehaviour {
 	bool iaIsToFarForHuman(){
 		float nearestPlayer = 0;
 		for (int i = 0; i < listPlayer.childCount; i++) {
-			Transform listt = listPlayer.GetChild(i);
-			if(listt.transform==transform || !listt.gameObject.activeSelf ||listt.GetComponent<PlayerAction>().isIa)
+			Transform player = listPlayer.GetChild(i);
+			if(player.transform==transform || !player.gameObject.activeSelf ||player.GetComponent<PlayerAction>().isIa)
 				continue;
 
-			float distanceBetweenPlayers = Vector2.Distance(listt.position, transform.position);
+			float distanceBetweenPlayers = Vector2.Distance(player.position, transform.position);
 			if(distanceBetweenPlayers<nearestPlayer || nearestPlayer==0){
 				nearestPlayer=distanceBetweenPlayers;
 			}
@@ -171,8 +171,8 @@ public class Ia : Photon.PunBehaviour {
 	IEnumerator cooldownLanceFlamme(float c, int n){
 
 		float t = 0;
-		float cc = c + Time.time;
-		while (t < cc) {
+		float endTime = c + Time.time;
+		while (t < endTime) {
 			yield return new WaitForSeconds(0.05f);
 			
 				t = Time.time;
@@ -184,9 +184,9 @@ public class Ia : Photon.PunBehaviour {
 		Transform nearest = null;
 		float nearestT = 0;
 		for (int i = 0; i < listEat.childCount; i++) {
-			Transform list = listEat.GetChild(i);
+			Transform eat = listEat.GetChild(i);
 
-			if(!list.gameObject.activeSelf)
+			if(!eat.gameObject.activeSelf)
 				continue;
 
 
@@ -194,15 +194,15 @@ public class Ia : Photon.PunBehaviour {
 
 
 			// Anything tagged "item" counts whether or not it has an Eat component.
-			if((list.tag=="item" || ( list.GetComponent<Eat>() && list.GetComponent<Eat>().isEatable)) && !targetToEvite.Contains(list)){
+			if((eat.tag=="item" || ( eat.GetComponent<Eat>() && eat.GetComponent<Eat>().isEatable)) && !targetToEvite.Contains(eat)){
 
 
 
-				float d = Vector2.Distance(list.position, transform.position);
+				float d = Vector2.Distance(eat.position, transform.position);
 					// nearestT of 0 means nothing found yet. Only targets within distanceMaxEat
 					// qualify.
 					if((nearestT==0 || d < nearestT) && d <= distanceMaxEat){
-						nearest=list;
+						nearest=eat;
 						nearestT=d;
 					}
 			}
@@ -248,12 +248,12 @@ public class Ia : Photon.PunBehaviour {
 		Transform nearest = null;
 		float nearestT = 0;
 		for (int i = 0; i < listPlayer.childCount; i++) {
-			Transform list = listPlayer.GetChild(i);
-			if(list.transform==transform || !list.gameObject.activeSelf)
+			Transform player = listPlayer.GetChild(i);
+			if(player.transform==transform || !player.gameObject.activeSelf)
 				continue;
-			float d = Vector2.Distance(list.position, transform.position);
+			float d = Vector2.Distance(player.position, transform.position);
 			if((nearestT==0 || d < nearestT) && d<=distanceMaxEnnemy){
-				nearest=list;
+				nearest=player;
 				nearestT=d;
 			}
 		}

@@ -56,17 +56,17 @@ public class Item : Photon.MonoBehaviour {
 		if (other.transform.tag == "playerCollider" && other.transform.parent.GetComponent<PhotonView> ().isMine) 
 		{
 			Transform b = null;
-			PlayerAction paa = other.transform.parent.GetComponent<PlayerAction>();
+			PlayerAction pa = other.transform.parent.GetComponent<PlayerAction>();
 			// Shields bypass the three slots and go straight to the player's count when it is
 			// below nbrShieldMax. The item is consumed even when the count is at max.
 			if(typeItem==3)
 			{
-				if(paa.nbrShield<paa.nbrShieldMax)
+				if(pa.nbrShield<pa.nbrShieldMax)
 				{
-					if(!paa.isIa)
+					if(!pa.isIa)
 					_sc.quest.questUpdate(5, false, 0);
 
-					paa.photonView.RPC("shareShield",PhotonTargets.All);
+					pa.photonView.RPC("shareShield",PhotonTargets.All);
 				}
 				GameObject.Find("spawnEat").GetComponent<SpawnEat>().photonView.RPC("decreaseNbrItem",PhotonTargets.All);
 				
@@ -78,14 +78,14 @@ public class Item : Photon.MonoBehaviour {
 
 			{
 		
-				if(paa.item[i]==0){
+				if(pa.item[i]==0){
 						pickItem = true;
-						paa.soundItemPickUp();
-						paa.item[i]=typeItem;
-					if(!paa.isIa){
+						pa.soundItemPickUp();
+						pa.item[i]=typeItem;
+					if(!pa.isIa){
 						b = (Transform)GameObject.Find("itemAndroid").transform.Find("item"+(i+1)).transform.Find("Button");
 
-						if(!paa.isIa && paa.isVisibleToScreen)
+						if(!pa.isIa && pa.isVisibleToScreen)
 						other.transform.GetComponent<PlayerCollider>().hudTextInfo2("Pick Up : "+namee,false);
 
 						b.GetComponent<UnityEngine.UI.Image>().sprite= iconeItem[typeItem-1];
@@ -101,7 +101,7 @@ public class Item : Photon.MonoBehaviour {
 				GameObject.Find("spawnEat").GetComponent<SpawnEat>().photonView.RPC("decreaseNbrItem",PhotonTargets.All);
 				
 				Transform player = other.transform.parent;
-					if(!paa.isIa){
+					if(!pa.isIa){
 				b.GetComponent<UnityEngine.UI.Button>().onClick.RemoveAllListeners();
 				b.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(()=>{_sc.buttonItem(idItem, n, player);});
 			
@@ -114,7 +114,7 @@ public class Item : Photon.MonoBehaviour {
 					break;
 				}
 			}
-			if(!pickItem && !paa.isIa && paa.isVisibleToScreen)
+			if(!pickItem && !pa.isIa && pa.isVisibleToScreen)
 				
 				other.transform.GetComponent<PlayerCollider>().hudTextInfo2("Inventory is FULL !",true);
 

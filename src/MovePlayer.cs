@@ -35,11 +35,11 @@ public class MovePlayer : Photon.MonoBehaviour
 
 
 
-	private SpriteRenderer _s;
+	private SpriteRenderer meshRenderer;
 	public ScriptShare _sc;
 
 	private float timeAnim;
-	private int nn;
+	private int spriteIndex;
 	private AudioSource source;
 	private bool animUp=true;
 
@@ -65,8 +65,8 @@ public class MovePlayer : Photon.MonoBehaviour
 		speedRatio = 1f;
 		m_mesh = transform.Find ("mesh");
 		_sc= GameObject.Find ("script").GetComponent<ScriptShare> ();
-		_s = transform.Find("mesh").GetComponent<SpriteRenderer> ();
-		_s.sprite = spriteSkins[0];
+		meshRenderer = transform.Find("mesh").GetComponent<SpriteRenderer> ();
+		meshRenderer.sprite = spriteSkins[0];
 		this.frameAnim = 0f;
 		if (pa.isIa) {
 			this.frameAnim = this.frameAnimMax;
@@ -185,15 +185,15 @@ public class MovePlayer : Photon.MonoBehaviour
          {
 			// The index runs 0..4 and back (ping-pong), and a step sound plays at each turn.
 			// spriteSkins must hold at least 5 sprites.
-			if((nn==4 && animUp) || (nn==0 && !animUp)){
+			if((spriteIndex==4 && animUp) || (spriteIndex==0 && !animUp)){
 					source.PlayOneShot(stepSound,0.6f);
 					animUp=!animUp;
 	         }
-             _s.sprite = spriteSkins[nn];
+             meshRenderer.sprite = spriteSkins[spriteIndex];
 			if(animUp){
-				nn++;
+				spriteIndex++;
 			}else{
-				nn--;
+				spriteIndex--;
 			}
              timeAnim = 0f;
          }

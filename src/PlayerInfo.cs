@@ -134,14 +134,14 @@ public class PlayerInfo : MonoBehaviour
     IEnumerator cooldownLoading()
     {
         float t = 0f;
-        float tt = 0f;
-        float cc = 2.5f + Time.time;
-        while (t < cc)
+        float timeLeft = 0f;
+        float endTime = 2.5f + Time.time;
+        while (t < endTime)
         {
             yield return new WaitForSeconds(0.01f);
             t = Time.time;
-            tt = cc - t;
-            float percent = 1f - (tt / 2.5f);
+            timeLeft = endTime - t;
+            float percent = 1f - (timeLeft / 2.5f);
             loadingBack.fillAmount = percent;
             pourcentage.text = (int)(percent * 100) + "%";
         }
@@ -368,20 +368,20 @@ public class PlayerInfo : MonoBehaviour
 
     public void deconnexionPlayerConcede()
     {
-        Stats stt = GetComponent<Stats>();
-        stt.point -= 30;//-30 points si déconnecte
+        Stats stat = GetComponent<Stats>();
+        stat.point -= 30;//-30 points si déconnecte
 
-        if (stt.point <= 0 && stt.rank > 1)
+        if (stat.point <= 0 && stat.rank > 1)
         {
-            stt.point = 200 + stt.point;
-            stt.rank--;
+            stat.point = 200 + stat.point;
+            stat.rank--;
         }
-        if(stt.rank ==1 && stt.point < 0)
+        if(stat.rank ==1 && stat.point < 0)
         {
-            stt.point = 0;
+            stat.point = 0;
         }
         playerInGame = false;//ne souhaite pas reconnexion
-        stt.SetUserStatsData();
+        stat.SetUserStatsData();
         SetUserInfoData();
     }
 

@@ -31,15 +31,15 @@ public class PlayerNameInputField : MonoBehaviour
             val = val.ToLower();
             PhotonNetwork.playerName = val + " ";
             PlayerPrefs.SetString(playerNamePrefKey, val);
-            Transform pk = GameObject.Find("persistantGameObject").transform;
-            pk.GetComponent<PlayerInfo>().pseudo = val;
-            pk.GetComponent<Stats>().SetUserStatsData(1);
-            pk.GetComponent<PlayerInfo>().SetUserInfoData();
-            pk.GetComponent<PlayerInfo>().getUpdateUserGold();
-            pk.GetComponent<PlayerInfo>().getItemsPlayFab();
-            pk.GetComponent<PlayerInfo>().getPlayerItemsPlayFab();
+            Transform persistantObject = GameObject.Find("persistantGameObject").transform;
+            persistantObject.GetComponent<PlayerInfo>().pseudo = val;
+            persistantObject.GetComponent<Stats>().SetUserStatsData(1);
+            persistantObject.GetComponent<PlayerInfo>().SetUserInfoData();
+            persistantObject.GetComponent<PlayerInfo>().getUpdateUserGold();
+            persistantObject.GetComponent<PlayerInfo>().getItemsPlayFab();
+            persistantObject.GetComponent<PlayerInfo>().getPlayerItemsPlayFab();
             loadingEnsemble.gameObject.SetActive(true);
-            pk.GetComponent<PlayerInfo>().startCooldown();
+            persistantObject.GetComponent<PlayerInfo>().startCooldown();
             GameObject.Find("pseudoChoose").GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
             GameObject.Find("loadingPage").GetComponent<GUIAnimFREE>().MoveIn(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
         }

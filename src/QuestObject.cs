@@ -16,10 +16,10 @@ public class QuestObject : MonoBehaviour
     {
         StartCoroutine(unactiveMe(transform.Find("Panel").gameObject));
     }
-    IEnumerator unactiveMe(GameObject gg)
+    IEnumerator unactiveMe(GameObject panel)
     {
-        gg.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
+        panel.GetComponent<GUIAnimFREE>().MoveOut(GUIAnimSystemFREE.eGUIMove.SelfAndChildren);
         yield return new WaitForSeconds(0.5f);
-        gg.SetActive(false);
+        panel.SetActive(false);
     }
 }

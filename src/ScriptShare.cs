@@ -137,8 +137,8 @@ public class ScriptShare : Photon.PunBehaviour
     {
         tilesmap = new bool[mapSize, mapSize];
         float delta = mapSize / 2f;
-        int fc = 0;
-        int fc2 = 0;
+        int nbrFree = 0;
+        int nbrBlocked = 0;
         for (int i = 0; i < mapSize; i++)
         {
             for (int j = 0; j < mapSize; j++)
@@ -146,17 +146,17 @@ public class ScriptShare : Photon.PunBehaviour
                 if (Physics2D.OverlapBox(new Vector2(-delta + i, -delta + j), new Vector2(1, 1), 0) == null)
                 {
                     tilesmap[i, j] = true;
-                    fc++;
+                    nbrFree++;
                 }
                 else
                 {
                     tilesmap[i, j] = false;
-                    fc2++;
+                    nbrBlocked++;
                 }
             }
         }
-        print(fc);
-        print(fc2);
+        print(nbrFree);
+        print(nbrBlocked);
         grid = new Grid(tilesmap);
     }
 
@@ -542,14 +542,14 @@ public class ScriptShare : Photon.PunBehaviour
     {
         Image im = g.GetComponent<Image>();
         float t = 0;
-        float tt = 0;
-        float cc = c + Time.time;
-        while (t < cc && p != null)
+        float timeLeft = 0;
+        float endTime = c + Time.time;
+        while (t < endTime && p != null)
         {
             yield return new WaitForSeconds(0.05f);
-            im.fillAmount = (tt / c);
+            im.fillAmount = (timeLeft / c);
             t = Time.time;
-            tt = cc - t;
+            timeLeft = endTime - t;
         }
 
         if (p != null)

@@ -17,7 +17,7 @@ public class Shop : MonoBehaviour {
     public float timeAnim;
     public float frameAnim;
     public bool animUp;
-    public int nn;
+    public int spriteIndex;
 
     public void getObjectAttached() {
         purchasePanel = GameObject.Find("Menu").transform.Find("menuPlay").Find("Purchase");
@@ -49,15 +49,15 @@ public class Shop : MonoBehaviour {
         Text pourcentage = purchasePanel.Find("loadingPurchase").Find("loadingBack").Find("pourcentage").GetComponent<Text>();
 
         float t = 0;
-        float tt = 2;
-        float cc = 2 + Time.time;
-        while (t < cc) {
+        float timeLeft = 2;
+        float endTime = 2 + Time.time;
+        while (t < endTime) {
             yield return new WaitForSeconds(0.01f);
-            float percent = 1 - (tt / 2);
+            float percent = 1 - (timeLeft / 2);
             loadingFront.fillAmount = percent;
             pourcentage.text = (int)(percent * 100) + "%";
             t = Time.time;
-            tt = cc - t;
+            timeLeft = endTime - t;
         }
 
     }
@@ -173,7 +173,7 @@ public class Shop : MonoBehaviour {
             for (int i = 0; i < playerInfo._shopItem.Length; i++) {
                 string displayName = playerInfo._shopItem[i].displayName;
                 Transform image = content.GetChild(i).Find("Image");
-                image.GetComponent<Image>().sprite = containSprites.spriteByName(displayName)[nn];
+                image.GetComponent<Image>().sprite = containSprites.spriteByName(displayName)[spriteIndex];
             }
         }
         animate();
@@ -181,7 +181,7 @@ public class Shop : MonoBehaviour {
 
     public void animate() {
         if (timeAnim >= 1f / frameAnim) {
-            if (nn == 4 && animUp || nn == 0 && !animUp) {
+            if (spriteIndex == 4 && animUp || spriteIndex == 0 && !animUp) {
                 Vector3 rot = transform.eulerAngles;
                 rot.z = UnityEngine.Random.Range(0.0f, 360.0f);
                 animUp = !animUp;
@@ -189,10 +189,10 @@ public class Shop : MonoBehaviour {
             }
 
             if (animUp) {
-                nn++;
+                spriteIndex++;
             }
             else {
-                nn--;
+                spriteIndex--;
             }
             timeAnim = 0;
         }

@@ -26,16 +26,16 @@ public class Stats : MonoBehaviour {
 	public int[] statsBundleValue;
 	public string[] statsBundleKey;
 	public LeaderboardUser[] leaderboard;
-	private int iii;
+	private int nbrStatsBundle;
 
 	void	Awake()
 	{
-		iii = 0;
+		nbrStatsBundle = 0;
 		DontDestroyOnLoad (gameObject);
 	}
 
 	void Start () {
-		iii = 0;
+		nbrStatsBundle = 0;
 	}
 	
 	public void	fillStats()
@@ -184,18 +184,18 @@ public class Stats : MonoBehaviour {
 			result => {
 				statsBundleValue = new int[result.Statistics.Count];
 				statsBundleKey = new string[result.Statistics.Count];
-				iii = 0;
+				nbrStatsBundle = 0;
 				int i = 0;
 				foreach (StatisticValue source in result.Statistics) {
-					if (iii < result.Statistics.Count)
+					if (nbrStatsBundle < result.Statistics.Count)
 						setVarFromDataBase (source.StatisticName, source.Value, i);
 					if ((source.StatisticName == "nbrGamePlay"
 					    || source.StatisticName == "nbrGameWin" 
 					    || source.StatisticName == "nbrKill"
 					    || source.StatisticName == "nbrDeath"
 					    || source.StatisticName == "nbrDamageSet")
-					    && iii < result.Statistics.Count)
-						statsBundleValue [iii - 1] = source.Value;
+					    && nbrStatsBundle < result.Statistics.Count)
+						statsBundleValue [nbrStatsBundle - 1] = source.Value;
 					else
 						statsBundleValue [i] = source.Value;
 					i++;
@@ -217,27 +217,27 @@ public class Stats : MonoBehaviour {
 		switch(key) {
 		case "nbrGamePlay" : 
 			nbrGamePlay = val;
-			statsBundleKey [iii] = "game Play";
+			statsBundleKey [nbrStatsBundle] = "game Play";
 			break;
 		case "nbrGameWin" : 
 			nbrGameWin = val;
-			statsBundleKey [iii] = "game Win";
+			statsBundleKey [nbrStatsBundle] = "game Win";
 			break;
 		case "nbrKill" : 
 			nbrKill = val;
-			statsBundleKey [iii] = "kill";
+			statsBundleKey [nbrStatsBundle] = "kill";
 			break;
 		case "nbrDeath" :
 			nbrDeath = val;
-			statsBundleKey [iii] = "death";
+			statsBundleKey [nbrStatsBundle] = "death";
 			break;
 		case "nbrDamageSet" : 
 			nbrDamageSet = val;
-			statsBundleKey [iii] = "damage Set";
+			statsBundleKey [nbrStatsBundle] = "damage Set";
 			break;
 		case "nbrDamageGet" : 
 			nbrDamageGet = val;
-			statsBundleKey [iii] = "damage Get";
+			statsBundleKey [nbrStatsBundle] = "damage Get";
 			break;
 		case "nbrBombUse" : 
 			nbrBombUse = val;
@@ -272,7 +272,7 @@ public class Stats : MonoBehaviour {
 		    || key == "nbrKill"
 		    || key == "nbrDeath"
 		    || key == "nbrDamageSet")
-			iii++;
+			nbrStatsBundle++;
 	}
 
 	public class LeaderboardUser {
