@@ -149,8 +149,7 @@ public class BombItem : Photon.MonoBehaviour {
 
 	void moveBomb()
 	{
-		Vector2 direction = new Vector2(0,0);
-		direction=(targetBomb - (Vector2)transform.position).normalized;
+		Vector2 direction=(targetBomb - (Vector2)transform.position).normalized;
 		dir=direction;
 		transform.position = Vector2.MoveTowards(transform.position, targetBomb, Time.deltaTime * speed);
 		float angle=Mathf.Atan2(direction.y,direction.x)*Mathf.Rad2Deg;
@@ -187,8 +186,7 @@ public class BombItem : Photon.MonoBehaviour {
 
 	bool canHitEnnemy(Transform e)
 	{
-		Vector2 direction=dir;
-		direction=((Vector2)e.position - (Vector2)transform.position).normalized;
+		Vector2 direction=((Vector2)e.position - (Vector2)transform.position).normalized;
 		float distance=Vector2.Distance((Vector2)e.position, (Vector2)transform.position);
 		// The raycast stops at the first collider, so anything in between hides the player.
 		RaycastHit2D hit=Physics2D.Raycast((Vector2)transform.position,direction, distance);

@@ -34,7 +34,7 @@ public class Ia : Photon.PunBehaviour {
 
 
 	void Start () {
-		targetToEvite = new List<Transform> () {};
+		targetToEvite = new List<Transform> ();
 		pa = GetComponent<PlayerAction> ();
 		mp = GetComponent<MovePlayer> ();
 
@@ -224,19 +224,18 @@ public class Ia : Photon.PunBehaviour {
 		// truncates to -12 and becomes cell 38. Path points are shifted back to world coordinates
 		// below.
 		int mapOffset = pa._s.mapSize/2;
-		Transform t2 = t;
 		if(!isEnnemy)
 			eatTarget = t;
 		else
 			ennemytarget = t;
 		_from = new Point ((int)transform.position.x + mapOffset, (int)transform.position.y+ mapOffset);
-		_to = new Point ((int)t2.position.x+ mapOffset, (int)t2.position.y+ mapOffset);
+		_to = new Point ((int)t.position.x+ mapOffset, (int)t.position.y+ mapOffset);
 		path = Pathfinding.FindPath (pa._s.grid, _from, _to, Pathfinding.DistanceType.Manhattan, false);
 
 		for (int i = 0; i < path.Count; i++) {
 			path[i].Set(path[i].x - mapOffset, path[i].y - mapOffset);
 		}
-		mp.targetIa = t2.position;
+		mp.targetIa = t.position;
 		mp.pathIa = path;
 
 	}

@@ -83,7 +83,7 @@ public class Item : Photon.MonoBehaviour {
 						pa.soundItemPickUp();
 						pa.item[i]=typeItem;
 					if(!pa.isIa){
-						b = (Transform)GameObject.Find("itemAndroid").transform.Find("item"+(i+1)).transform.Find("Button");
+						b = GameObject.Find("itemAndroid").transform.Find("item"+(i+1)).transform.Find("Button");
 
 						if(!pa.isIa && pa.isVisibleToScreen)
 						other.transform.GetComponent<PlayerCollider>().hudTextInfo2("Pick Up : "+namee,false);

@@ -120,7 +120,7 @@ public class MovePlayer : Photon.MonoBehaviour
 		}
 		
 		Vector2 direction;
-		direction =new Vector2(0,0)+ (targetIaLocal - (Vector2)transform.position );
+		direction =targetIaLocal - (Vector2)transform.position;
 		direction = direction.normalized;
 		
 		if(direction !=Vector2.zero){
@@ -130,7 +130,7 @@ public class MovePlayer : Photon.MonoBehaviour
 		// An enemy within 8 units overrides path facing: drop the food target and face the enemy.
 		if(ia.ennemytarget!=null && Vector2.Distance (transform.position, ia.ennemytarget.position) <8f ){
 			ia.eatTarget=null;
-			dir=(GetComponent<Ia>().ennemytarget.position-transform.position).normalized;;
+			dir=(ia.ennemytarget.position-transform.position).normalized;
 			pa.dir = dir;
 
 			if(ia.canHitEnnemy()){
@@ -151,7 +151,7 @@ public class MovePlayer : Photon.MonoBehaviour
 		m_mesh.transform.rotation = Quaternion.Slerp (m_mesh.transform.rotation, Quaternion.AngleAxis(angle,Vector3.forward), Time.deltaTime * 4.5f);
 
 		
-		if(pa.isVisibleToScreen && pa.isVisibleToScreen){
+		if(pa.isVisibleToScreen){
 			this.animatePersonnage();
 		}
 		// MoveTowards lands exactly on the point, so exact equality marks arrival. A reached path
@@ -295,8 +295,8 @@ public class MovePlayer : Photon.MonoBehaviour
 		{
 			// We own this player: send the others our data
 			stream.SendNext((Vector2) transform.position);
-			stream.SendNext((Vector2) dir);
-			stream.SendNext((float) frameAnim);
+			stream.SendNext(dir);
+			stream.SendNext(frameAnim);
 
 		}
 		else

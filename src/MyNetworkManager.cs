@@ -370,7 +370,7 @@ public class MyNetworkManager : Photon.PunBehaviour {
 	private void loadingLevelEffect(string levelName)
 	{
 		sceneChange = true;
-		(panelBattleLobby.transform.Find("exit").GetComponent <Button>()as Button).interactable = false;
+		panelBattleLobby.transform.Find("exit").GetComponent <Button>().interactable = false;
 		StartCoroutine("changeLevel", levelName);
 	}
 
@@ -401,8 +401,8 @@ public class MyNetworkManager : Photon.PunBehaviour {
 				panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("imagePlayer").gameObject.SetActive(true);
 				panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("playerName").gameObject.SetActive(true);
 				panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("waiting").gameObject.SetActive(false);
-				((panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("imagePlayer").GetComponent <Image>()as Image)).sprite =containSprites.spriteByName(p.skinsName)[0];
-				((panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("playerName").GetComponent <Text>()as Text)).text =p.playerName;
+				panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("imagePlayer").GetComponent <Image>().sprite =containSprites.spriteByName(p.skinsName)[0];
+				panelBattleLobby.transform.Find("panelPlayer").GetChild(c).Find("playerName").GetComponent <Text>().text =p.playerName;
 				c++;
 			}else{
 				panelBattleLobby.transform.Find("panelPlayer").GetChild(i).Find("imagePlayer").gameObject.SetActive(false);

@@ -326,9 +326,9 @@ public class PlayerInfo : MonoBehaviour
                 Debug.Log("(new account)");
 
                 PlayerPrefs.DeleteAll();
-                GetComponent<PlayerInfo>().SetUserInfoData(true);//le premiere fois ici on met le skin par default a cowboy
+                SetUserInfoData(true);//le premiere fois ici on met le skin par default a cowboy
                 GetComponent<Stats>().SetUserStatsData(1);
-                GetComponent<PlayerInfo>().getItemsPlayFab();
+                getItemsPlayFab();
             }
             else
             {
@@ -342,7 +342,7 @@ public class PlayerInfo : MonoBehaviour
                     }
                     else if (item.Key == "tutoDone")
                     {
-                        this.tutoDone = (item.Value.Value == "False" ? false : true);
+                        this.tutoDone = (item.Value.Value != "False");
                     }
                     else if (item.Key == "skinChoose")
                     {
@@ -354,7 +354,7 @@ public class PlayerInfo : MonoBehaviour
                     }
                     else if (item.Key == "playerInGame")
                     {//on a été deconnecte d'une partie pendant qu'on etait dedans , sur cette ligne on commence a evaluer si on pert des points ou bien complete la partie
-                        this.playerInGame = (item.Value.Value == "False" ? false : true);
+                        this.playerInGame = (item.Value.Value != "False");
                     }
                 }
                 GetComponent<Stats>().getUserAroundLeaderboard();//on recois nos stats ici

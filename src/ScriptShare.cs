@@ -511,8 +511,7 @@ public class ScriptShare : Photon.PunBehaviour
         {
             return;
         }
-        Transform current = null;
-        current = GameObject.Find("itemAndroid").transform.Find("item" + n).transform.Find("Button");
+        Transform current = GameObject.Find("itemAndroid").transform.Find("item" + n).transform.Find("Button");
         current.GetComponent<Button>().onClick.RemoveAllListeners();
         if (type == 1)
         {

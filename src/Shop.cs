@@ -136,7 +136,7 @@ public class Shop : MonoBehaviour {
 
                 rectItem = content.GetChild(i).GetComponent<RectTransform>();
             }
-            float costReal = playerInfo._shopItem[i].costReal - 0.01 < 0 ? 0 : (playerInfo._shopItem[i].costReal - (float)0.01);
+            float costReal = playerInfo._shopItem[i].costReal - 0.01 < 0 ? 0 : (playerInfo._shopItem[i].costReal - 0.01f);
             uint costVirtual = playerInfo._shopItem[i].costVirtual;
             string itemId = playerInfo._shopItem[i].itemId;
             string displayName = playerInfo._shopItem[i].displayName;
@@ -150,7 +150,7 @@ public class Shop : MonoBehaviour {
                     rectItem.transform.Find("purchaseWithGold").Find("Text").GetComponent<Text>().text = "" + costVirtual;
                     rectItem.transform.Find("purchaseWithGold").GetComponent<Button>().onClick.RemoveAllListeners();
                     rectItem.transform.Find("purchaseWithGold").GetComponent<Button>().onClick.AddListener(() => purchaseWithGold(itemId, costVirtual));
-                    rectItem.transform.Find("purchaseWithGold").GetComponent<Button>().interactable = playerInfo.gold >= costVirtual ? true : false;
+                    rectItem.transform.Find("purchaseWithGold").GetComponent<Button>().interactable = playerInfo.gold >= costVirtual;
 
                     continue;
                 }

@@ -206,7 +206,7 @@ public class SpawnPlayer : Photon.MonoBehaviour {
 			GameObject.Find ("Canvas").transform.Find ("Button Shoot back android").gameObject.SetActive (true);
 			player.GetComponent<PlayerAction> ().buttonShoot.interactable = false;
 			if (startGame && _s.typeGame == 0) {
-				copyPlayer = (Transform)player.transform;
+				copyPlayer = player;
 				base.photonView.RPC ("startGameNetwork", PhotonTargets.AllBufferedViaServer);
 			}
 		}

@@ -46,7 +46,7 @@ public class Stats : MonoBehaviour {
 		Transform players = stats.Find ("leaderboard").Find ("panelScore").Find ("leaderboardPlayer");
 		int i = 0;
 		foreach (Transform source in stats) {
-			if ((source.gameObject).name == "statsBundle") {
+			if (source.name == "statsBundle") {
 				source.Find ("value").GetComponent<UnityEngine.UI.Text> ().text = "" + statsBundleValue [i];
 				source.Find ("key").GetComponent<UnityEngine.UI.Text> ().text = statsBundleKey [i];
 				i++;
@@ -162,7 +162,6 @@ public class Stats : MonoBehaviour {
 		request.MaxResultsCount = 5;
 		PlayFabClientAPI.GetLeaderboardAroundPlayer (request,
 			resultLeaderboard => {
-				leaderboard = null;
 				leaderboard = new LeaderboardUser[resultLeaderboard.Leaderboard.Count];
 				for (int i = 0; i < resultLeaderboard.Leaderboard.Count; i++) {
 					leaderboard[i] = 
