@@ -74,7 +74,7 @@ public class Item : Photon.MonoBehaviour {
 				return;
 			}
 			// Takes the first empty of three slots. Slot index i is passed on as i + 1.
-			for(int i=0; i<3; i++)
+			for(int i=0; i<pa.item.Length; i++)
 
 			{
 		
