@@ -31,7 +31,7 @@ public class Quest : MonoBehaviour
 
     private QuestType[] questsList;
 
-    public QuestType quest1;
+    public QuestType activeQuest;
 
     private string sceneName;
 
@@ -65,12 +65,12 @@ public class Quest : MonoBehaviour
 
     public void questUpdate(int idQuest ,bool reset = false , int forcevalue = 0)//on update uniquement notre quete
     {
-        if (quest1!=null && quest1.questId == idQuest)
+        if (activeQuest!=null && activeQuest.questId == idQuest)
         {
-            quest1.valueActual++;
-            quest1.valueActual += forcevalue;
-            if (reset && quest1.valueActual < quest1.valueToRaise) quest1.valueActual = 0;
-            SetUserQuest(quest1 , true, false);
+            activeQuest.valueActual++;
+            activeQuest.valueActual += forcevalue;
+            if (reset && activeQuest.valueActual < activeQuest.valueToRaise) activeQuest.valueActual = 0;
+            SetUserQuest(activeQuest , true, false);
         }
     }
 
@@ -83,7 +83,7 @@ public class Quest : MonoBehaviour
     {
         QuestType q = questsList[UnityEngine.Random.Range(0, questsList.Length)];
 
-        if (quest1 == null) SetUserQuest(q , true , true ,true);
+        if (activeQuest == null) SetUserQuest(q , true , true ,true);
 
     }
 
@@ -95,7 +95,7 @@ public class Quest : MonoBehaviour
         PlayerPrefs.SetInt("questId" , q.questId);
         PlayerPrefs.SetInt("questValue" , q.valueActual);
         PlayerPrefs.SetString("questActive", "True");
-        quest1 = q;
+        activeQuest = q;
         if (sceneName == "menu")
         {
             if (inMenu) getUserQuest();
@@ -106,25 +106,25 @@ public class Quest : MonoBehaviour
         Debug.Log(PlayerPrefs.GetString("questActive"));
         if (PlayerPrefs.GetString("questActive") == "True")
         {
-            quest1 = findQuestById(PlayerPrefs.GetInt("questId"));
-            quest1.valueActual = PlayerPrefs.GetInt("questValue");
+            activeQuest = findQuestById(PlayerPrefs.GetInt("questId"));
+            activeQuest.valueActual = PlayerPrefs.GetInt("questValue");
             Transform q = GameObject.Find("Menu").transform.Find("menuPlay").Find("panelQuest").Find("quest");
 
             q.gameObject.SetActive(true);
 
-            q.Find("Panel").Find("info").GetComponent<Text>().text = quest1.questDescription;
+            q.Find("Panel").Find("info").GetComponent<Text>().text = activeQuest.questDescription;
 
-            if (quest1.valueActual < quest1.valueToRaise)//quete non complete on montre
+            if (activeQuest.valueActual < activeQuest.valueToRaise)//quete non complete on montre
             {
-                q.Find("titre").GetComponent<Text>().text = quest1.questName;
-                q.Find("value").GetComponent<Text>().text = quest1.valueActual + "/" + quest1.valueToRaise;
-                q.Find("gold").Find("value").GetComponent<Text>().text = "" + quest1.reward;
+                q.Find("titre").GetComponent<Text>().text = activeQuest.questName;
+                q.Find("value").GetComponent<Text>().text = activeQuest.valueActual + "/" + activeQuest.valueToRaise;
+                q.Find("gold").Find("value").GetComponent<Text>().text = "" + activeQuest.reward;
             }
             else//on montre que la quete est terminé
             {
                 q.Find("chest").gameObject.SetActive(true);
-                quest1.questFinished = true;
-                q.Find("titre").GetComponent<Text>().text = quest1.questName;
+                activeQuest.questFinished = true;
+                q.Find("titre").GetComponent<Text>().text = activeQuest.questName;
                 q.Find("value").gameObject.SetActive(false);
                 q.Find("gold").gameObject.SetActive(false);
 
@@ -132,7 +132,7 @@ public class Quest : MonoBehaviour
         }
         else//aucune quete donc on bloque l'interface
         {
-            quest1 = null;
+            activeQuest = null;
             GameObject.Find("Menu").transform.Find("menuPlay").Find("panelQuest").Find("quest").gameObject.SetActive(false);
 
 

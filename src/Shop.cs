@@ -226,10 +226,10 @@ public class Shop : MonoBehaviour {
     public void getReward() {
         Quest quest = GameObject.Find("persistantGameObject").GetComponent<Quest>();
         Debug.Log("rewaaaaard");
-        quest.SetUserQuest(quest.quest1, false, true, false);
+        quest.SetUserQuest(quest.activeQuest, false, true, false);
         PlayerPrefs.SetString("questActive", "False");
-        GameObject.Find("persistantGameObject").GetComponent<PlayerInfo>().getUpdateUserGold(quest.quest1.reward);
-        quest.quest1 = null;
+        GameObject.Find("persistantGameObject").GetComponent<PlayerInfo>().getUpdateUserGold(quest.activeQuest.reward);
+        quest.activeQuest = null;
         GameObject.Find("Menu").transform.Find("menuPlay").Find("panelQuest").Find("quest").gameObject.SetActive(false);
     }
 }

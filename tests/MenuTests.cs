@@ -353,7 +353,7 @@ public class MenuTests
 	public void QuestShownThenFinishedThenRewarded()
 	{
 		Game.Menu();
-		Quest.QuestType q = Game.Quests.quest1;
+		Quest.QuestType q = Game.Quests.activeQuest;
 		Transform panel = MenuPlay.Find("panelQuest/quest");
 		Assert.Equal(q.questName, Txt(panel, "titre"));
 		Assert.Equal("0/" + q.valueToRaise, Txt(panel, "value"));
@@ -378,9 +378,9 @@ public class MenuTests
 	public void QuestUpdateCountsOrResets(int id, bool reset, int force, int before, int after)
 	{
 		Game.Menu();
-		Game.Quests.quest1 = new Quest.QuestType(6, "Serial Killer", "Kill 3 players in a row", true, 3, before, 150);
+		Game.Quests.activeQuest = new Quest.QuestType(6, "Serial Killer", "Kill 3 players in a row", true, 3, before, 150);
 		Game.Quests.questUpdate(id, reset, force);
-		Assert.Equal(after, Game.Quests.quest1.valueActual);
+		Assert.Equal(after, Game.Quests.activeQuest.valueActual);
 		if (id == 6)
 			Assert.Equal(after, PlayerPrefs.GetInt("questValue"));
 	}
